@@ -43,13 +43,13 @@ public class Constant {
     public const int DEFAULT_DPAD_TURN_SPEED = 100;
     public const int DEFAULT_DPAD_SIZE = 1;
     
-    public const int GAME_STATE_QUIT = 0;
-    public const int GAME_STATE_START = 1;
-    public const int GAME_STATE_MENU = 2;
-    public const int GAME_STATE_TRANSITION = 3;
-    public const int GAME_STATE_PLAYING = 4;
-    public const int GAME_STATE_BEGINNING = 5;
-    public const int GAME_STATE_ENDING = 6;
+    public const int STATE_QUIT = 0;
+    public const int STATE_LOAD = 1;
+    public const int STATE_MENU = 2;
+    public const int STATE_PAUSED = 3;
+    public const int STATE_GAME = 4;
+    public const int STATE_NEW = 5;
+    public const int STATE_END = 6;
 
     public const int INVALID = -1;
     public const int NOTHING = 0;
@@ -122,11 +122,11 @@ public class Constant {
     public const int SND_DIE = 31;
     public const int SND_SHOOT = 32;
 
-    public const int MUS_MENU = 1;
-    public const int MUS_STORY = 2;
-    public const int MUS_LEVEL = 3;
-    public const int MUS_BOSS1 = 4;
-    public const int MUS_BOSS2 = 5;
+    public const int MUSIC_TITLE = 1;
+    public const int MUSIC_DONE = 2;
+    public const int MUSIC_GOTK = 3;
+    public const int MUSIC_WIZARD = 4;
+    public const int MUSIC_BOSS = 5;
     
     public const int ITEM_FIST = 0;
     public const int ITEM_KEY = 1;

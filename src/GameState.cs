@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class GameState {
 
-    public static int gameState = Constant.GAME_STATE_START;
+    public static int gameState = Constant.STATE_LOAD;
     public static int menuState = Constant.MENU_STATE_MAIN;
     
     public static bool android;
