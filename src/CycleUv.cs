@@ -45,9 +45,7 @@ public class CycleUv : MonoBehaviour
 
 	private void Update()
 	{
-		// Advances by the fixed timestep rather than the frame time, so frame rate changes how
-		// fast frames step.
-		this.time += Time.fixedDeltaTime;
+		this.time += Time.deltaTime;
 		bool flag = this.time >= this.interval;
 		if (flag)
 		{

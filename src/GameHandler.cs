@@ -1188,7 +1188,7 @@ public class GameHandler : MonoBehaviour
                 break;
         }
         // The click sound, readout refresh and save run even for an unknown key.
-        playerHandler.PlaySound(4);
+        playerHandler.PlaySound(Constant.SND_CLICK);
         TickleOptions();
         SaveOptions();
     }

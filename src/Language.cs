@@ -114,7 +114,7 @@ class LanguageEnGb : Language
 		text.Add("versionMismatch", "Loaded data is from a different version");
 		text.Add("warnClip", "Do you mean 'clip'?");
 		text.Add("warnTarget", "Do you mean 'target'?");
-		text.Add("errornoTarget", "Could not find");
+		text.Add("errorNoTarget", "Could not find");
 		text.Add("errorCommand", "Invalid command");
 		text.Add("errorCommandOrParameters", "Invalid command or parameters");
 		text.Add("errorParameters", "Invalid parameters");

@@ -486,9 +486,8 @@ public class PlayerHandler : MonoBehaviour
   }
 
   void RevealTile(int x, int z, int tile) {
-    // The bounds stop at 62 while the texture and array are 64 wide. Row and column 63 are never
-    // drawn here, and negative or far ray hits are dropped silently.
-    if (x >= 0 && x < 63 && z >= 0 && z < 63) {
+    // Negative or far ray hits are dropped silently.
+    if (x >= 0 && x < 64 && z >= 0 && z < 64) {
       map.SetPixel(x, z, TileUtil.GetColourFromTile(tile));
       revealedTiles[x, z] = true;
     }
@@ -738,8 +737,7 @@ public class PlayerHandler : MonoBehaviour
   }
 
   void RemoveMapTiles(int tile) {    
-    // This uses the full 0 to 63 range. Unlike RevealTile, the last row and column can be
-    // repainted here.
+    // This uses the full 0 to 63 range, as RevealTile does.
     for (int i=0; i<64; i++) {
       for (int j=0; j<64; j++) {
         if (worldHandler.GetTile(i, j) == tile) {
