@@ -82,7 +82,8 @@ public static class SceneBuilder
         GameObject consoleInput = Ui("ConsoleInput", consoleBackground, typeof(InputField));
         consoleInput.SetActive(false);
 
-        // The world, in the order the scripts need: the player and the transition before the game handler.
+        // The world, in the order the scripts need: the transition, then the player, before the game handler.
+        transition.AddComponent<TransitionHandler>();
         var player = new GameObject("PlayerHandler", typeof(CharacterController), typeof(AudioSource));
         CharacterController body = player.GetComponent<CharacterController>();
         body.radius = 2f;
@@ -101,7 +102,6 @@ public static class SceneBuilder
         Slab("Ceiling", 15f);
         Slab("FloorStone", -5f);
         Slab("FloorCarpet", -5f);
-        transition.AddComponent<TransitionHandler>();
         var console = new GameObject("ConsoleHandler").AddComponent<ConsoleHandler>();
         console.consoleBackground = consoleBackground.GetComponent<RectTransform>();
         console.consoleHistoryLabel = consoleHistory;

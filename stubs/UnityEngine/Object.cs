@@ -60,7 +60,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal List<Component> components = new();
-        internal bool activeSelf = true;
+        public bool activeSelf { get; private set; } = true;
         internal bool isAsset;
         public int layer;
         public Transform transform { get; internal set; }
