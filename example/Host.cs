@@ -1,4 +1,4 @@
-// The example's host: does Unity's part of running frames, delivering input from script steps and showing the screen.
+// Stand-in for the Unity player: does Unity's part of running frames, delivering input from script steps and showing the screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// The example's scene: every object that the scripts find by name, with blank placeholder art and silent clips.
+// Stand-in for the game's Unity scene: every object that the scripts find by name, with blank placeholder art and silent clips.
 using System;
 using System.IO;
 using System.Linq;

@@ -125,13 +125,15 @@ public class MenuTests
     }
 
     [Fact]
-    public void QuitInALevelSavesFirst()
+    public void PauseAndQuitInALevelSave()
     {
-        using var g = new Play("S");
-        g.NewGame().Command("quit");
-        Assert.True(g.Host.Quit);
+        using var g = new Play("S.");
+        g.NewGame().Run("pause");
         Assert.Equal(1, PlayerPrefs.GetInt("levelNumber", 0));
-        Assert.Equal("v2.00", PlayerPrefs.GetString("version", null));
+        Assert.Equal(5f, PlayerPrefs.GetFloat("playerPositionX", 0f));
+        g.Command("impulse 11").Command("quit");
+        Assert.True(g.Host.Quit);
+        Assert.Equal(90, PlayerPrefs.GetInt("health", 0));
     }
 
     [Fact]

@@ -318,6 +318,8 @@ public class PlayTests
         Assert.Equal(Constant.WALL_COLOUR, map.GetPixel(2, 6));
         Assert.Equal(Constant.INVISIBLE_COLOUR, map.GetPixel(2, 0));
         Assert.Equal(new Vector2(13.75f, 19.25f), Play.Get<RectTransform>("Arrow").anchoredPosition);
+        g.Run("mouse 18 0");
+        Assert.Equal(270f, Play.Get<RectTransform>("Arrow").localEulerAngles.z, 2);
         g.Command("reveal");
         Assert.Equal(Constant.WALL_COLOUR, map.GetPixel(2, 0));
         Assert.Equal(Constant.WALL_COLOUR, map.GetPixel(63, 63));
