@@ -131,9 +131,9 @@ public class MenuTests
         g.NewGame().Run("pause");
         Assert.Equal(1, PlayerPrefs.GetInt("levelNumber", 0));
         Assert.Equal(5f, PlayerPrefs.GetFloat("playerPositionX", 0f));
-        g.Command("impulse 11").Command("quit");
+        g.Command("impulse 1").Command("quit");
         Assert.True(g.Host.Quit);
-        Assert.Equal(90, PlayerPrefs.GetInt("health", 0));
+        Assert.Equal(1, PlayerPrefs.GetInt("keys", 0));
     }
 
     [Fact]
