@@ -97,6 +97,7 @@ public class CameraHandler : MonoBehaviour {
     }
 
     public void Tickle() {
+        HandlePositioning();
     }
 
     public void TickleCrosshair() {
