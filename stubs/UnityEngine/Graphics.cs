@@ -91,7 +91,7 @@ namespace UnityEngine
         public Mesh mesh { get => own ??= new Mesh(); set => own = value; }
     }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Hard }
 
     public class Light : Behaviour
     {

@@ -67,7 +67,7 @@ namespace UnityEngine
         public static int height => 720;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
