@@ -133,7 +133,15 @@ public class Host
         }
         object[] arguments = argument == null ? new object[0]
             : new[] { found.Value.m.GetParameters()[0].ParameterType == typeof(int) ? int.Parse(argument, CultureInfo.InvariantCulture) : (object)argument };
-        found.Value.m.Invoke(found.Value.c, arguments);
+        try
+        {
+            found.Value.m.Invoke(found.Value.c, arguments);
+        }
+        catch (TargetInvocationException e)
+        {
+            // As in Unity, an exception in a button's handler is logged and the game goes on.
+            Debug.LogError(e.InnerException);
+        }
     }
 
     // Each non-empty line of each active Text, as "ObjectName: line".
