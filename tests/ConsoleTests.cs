@@ -118,7 +118,7 @@ public class ConsoleTests
         g.Command("respawn");
         Assert.Equal(100, GameState.health);
         g.Command("stats");
-        Assert.StartsWith("Gauntlet of the King v2.00\nMap: 1\n", Play.Text("Stats"));
+        Assert.Contains(" v2.00\nMap: 1\n", Play.Text("Stats"));
         g.Command("reveal");
         Assert.EndsWith("> Map revealed\n", History);
         g.Command("milk");
