@@ -49,7 +49,7 @@ public class Host
                 break;
             case "press":
                 Frame(Keys(words.Skip(1)), true);
-                Frame(new KeyCode[0], false);
+                Frames(1);
                 break;
             case "hold":
                 KeyCode[] keys = Keys(words.Skip(1).SkipLast(1));
@@ -60,7 +60,7 @@ public class Host
                 Input.mouseAxes["Mouse X"] = Number(words[1]);
                 Input.mouseAxes["Mouse Y"] = Number(words[2]);
                 Input.mouseAxes["Mouse ScrollWheel"] = words.Length > 3 ? Number(words[3]) : 0f;
-                Frame(new KeyCode[0], false);
+                Frames(1);
                 Input.mouseAxes.Clear();
                 break;
             case "type":
@@ -72,7 +72,7 @@ public class Host
                 break;
             case "click":
                 Click(words[1], words.Length > 2 ? string.Join(' ', words.Skip(2)) : null);
-                Frame(new KeyCode[0], false);
+                Frames(1);
                 break;
             case "show":
                 Show();
@@ -113,7 +113,7 @@ public class Host
         {
             TouchPhase phase = i == 0 ? TouchPhase.Began : i == count ? TouchPhase.Ended : TouchPhase.Stationary;
             Input.fingers = points.Select((p, id) => new Touch { fingerId = id, position = p, phase = phase }).ToArray();
-            Frame(new KeyCode[0], false);
+            Frames(1);
         }
         Input.fingers = new Touch[0];
     }
