@@ -29,8 +29,6 @@ public class EnemyHandler : MonoBehaviour
 	void Start()
 	{
         sounder = GetComponent<AudioSource>();
-        controller = GetComponent<CharacterController>();
-        billboardHitBox = GetComponentInChildren<BoxCollider>();
     }
 
     public void Initialise(int type, PrefabStore prefabStore, GameHandler gameHandler, PlayerHandler playerHandler, int index)
@@ -47,6 +45,9 @@ public class EnemyHandler : MonoBehaviour
         baseUv = GetEnemyUv(type);
 
         meshRenderer = GetComponentInChildren<MeshRenderer>();
+        // Found here, not in Start, so that a load can turn the enemy into a corpse at once.
+        controller = GetComponent<CharacterController>();
+        billboardHitBox = GetComponentInChildren<BoxCollider>();
         meshRenderer.material.SetTextureOffset("_MainTex", baseUv);
 
         // Seeds the movement check so the first comparison does not report movement that never

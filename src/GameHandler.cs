@@ -140,6 +140,11 @@ public class GameHandler : MonoBehaviour
             // The default branch handles STATE_QUIT and also any unknown state number. "setstate"
             // with an unexpected value therefore tears down the scene and quits.
             default: // Quitting
+                // Saves before the teardown, by the same rule as OnApplicationQuit.
+                if (GameState.levelNumber > 0)
+                {
+                    SaveGame();
+                }
                 Cursor.lockState = CursorLockMode.None;
                 Cursor.visible = true;
                 GameState.runGame = GameState.canMove = false;
@@ -1328,8 +1333,9 @@ public class GameHandler : MonoBehaviour
     // Save on app quit
     private void OnApplicationQuit()
     {
-        // Same rule as on pause: quitting from the title map does not overwrite the save.
-        if (GameState.levelNumber > 0)
+        // Same rule as on pause: quitting from the title map does not overwrite the save. After the
+        // quit state has torn the world down, it has saved already.
+        if (GameState.levelNumber > 0 && worldHandler != null)
         {
             SaveGame();
         }

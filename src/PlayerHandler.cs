@@ -866,6 +866,7 @@ public class PlayerHandler : MonoBehaviour
     // override a direct position write.
     controller.enabled = false;
     GameState.health = 100;
+    TickleHealth();
     Transform spawnPoint = worldHandler.GetSpawnPoint();
     controller.transform.position = spawnPoint.position;
     transform.position = spawnPoint.position;
@@ -897,6 +898,7 @@ public class PlayerHandler : MonoBehaviour
   public void PositionAtTile(Vector3 newTilePosition) {
     controller.enabled = false;
     GameState.health = 100;
+    TickleHealth();
     controller.transform.position = (newTilePosition * 10f) + Constant.HALF_TILE_OFFSET;
     transform.position = (newTilePosition * 10f) + Constant.HALF_TILE_OFFSET;
     horizontalMovement = Vector3.zero;

@@ -106,6 +106,7 @@ public class TransitionHandler : MonoBehaviour
 		this.waitForInput = waitForInput;
 		this.newState = newState;
 		countdownTime = 2.0f;
+		fadeTime = 0.0f;
 		transitioning = true;
 	}
 }

@@ -108,13 +108,13 @@ public class WorldHandler : MonoBehaviour
 			}
 			EnemyHandler enemyA = enemies.Count > 0 ? enemies[testEnemyIndex] : null;
 			int i = 0;
-			// A dead enemy is hidden only when another dead one lies within 1.5 units on every
-			// axis, so at least one body of a pile stays visible.
+			// A dead enemy is hidden only when another dead one that is still shown lies within 1.5
+			// units on every axis, so at least one body of a pile stays visible.
 			if(enemyA != null && !enemyA.IsAlive())
 			{
 				foreach(EnemyHandler enemyB in enemies)
 				{
-					if(i != testEnemyIndex && enemyB != null && !enemyB.IsAlive() && IsEnemyClose(enemyA, enemyB))
+					if(i != testEnemyIndex && enemyB != null && !enemyB.IsAlive() && enemyB.gameObject.activeSelf && IsEnemyClose(enemyA, enemyB))
 					{
 						enemyA.gameObject.SetActive(false);
 					}
@@ -574,7 +574,16 @@ public class WorldHandler : MonoBehaviour
 				continue;
 			}
 			string[] position = serialisedTile.Split(',');
-			RemoveTile(int.Parse(position[0]), int.Parse(position[1]));
+			int x = int.Parse(position[0]);
+			int z = int.Parse(position[1]);
+			int tile = GetTile(x, z);
+			RemoveTile(x, z);
+			// A removed switch was flipped: PlayerHandler.HitTile put the flipped switch, one type
+			// up, in its place.
+			if(tile == 5 || tile == 8)
+			{
+				AddDynamicWall(x, z, tile + 1);
+			}
 		}
 	}
 }

@@ -21,12 +21,15 @@ public class ConsoleTests
         Assert.False(GameState.usingConsole);
         g.Run("touch 10,710 0.2");
         Assert.False(GameState.usingConsole);
-        g.Run("press Tilde");
+        g.Run("press Tilde", "type say 0", "press Return");
+        // Up past the six kept lines reaches an empty slot.
+        for (int i = 0; i < 7; i++) g.Run("press UpArrow");
+        InputField field = Play.Get<InputField>("ConsoleInput");
+        Assert.Equal("", field.text);
         for (int i = 1; i <= 8; i++) g.Run("type say " + i, "press Return");
         string[] lines = History.TrimEnd('\n').Split('\n');
         Assert.Equal(Constant.CONSOLE_HISTORY_LINES, lines.Length);
         Assert.Equal(new[] { "say 8", "> 8" }, lines.TakeLast(2));
-        InputField field = Play.Get<InputField>("ConsoleInput");
         g.Run("press UpArrow", "press UpArrow");
         Assert.Equal("say 8", field.text);
         g.Run("press DownArrow");

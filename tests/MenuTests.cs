@@ -127,13 +127,16 @@ public class MenuTests
     [Fact]
     public void PauseAndQuitInALevelSave()
     {
-        using var g = new Play("S.");
+        using var g = new Play(".S");
         g.NewGame().Run("pause");
         Assert.Equal(1, PlayerPrefs.GetInt("levelNumber", 0));
-        Assert.Equal(5f, PlayerPrefs.GetFloat("playerPositionX", 0f));
-        g.Command("impulse 1").Command("quit");
+        Assert.Equal(15f, PlayerPrefs.GetFloat("playerPositionX", 0f));
+        g.Command("impulse 1;impulse 11").Command("quit");
         Assert.True(g.Host.Quit);
         Assert.Equal(1, PlayerPrefs.GetInt("keys", 0));
+        // What was there before the teardown, not the torn-down world.
+        Assert.Equal(15f, PlayerPrefs.GetFloat("playerPositionX", 0f));
+        Assert.Equal(90, PlayerPrefs.GetInt("health", 0));
     }
 
     [Fact]
@@ -178,6 +181,10 @@ public class MenuTests
         Assert.Equal(Constant.STATE_GAME, GameState.gameState);
         g.Run("type map 2", "press Return", "press Space", "wait 0.6");
         Assert.Equal(Constant.STATE_GAME, GameState.gameState);
+        // A card started while another fades starts unfaded: the outro waits for its key.
+        g.Run("type map 3", "press Return", "type end", "press Return", "wait 1");
+        Assert.Equal(Constant.STATE_END, GameState.gameState);
+        Assert.Equal(1f, Play.Get<Text>("TransitionTitle").color.a);
     }
 
     [Fact]

@@ -185,6 +185,8 @@ public class PlayTests
         Assert.Equal(0, Play.World.GetTile(0, 2));
         Assert.Equal(0, Play.World.GetTile(3, 2));
         Assert.Equal(1, Play.All<Transform>().Count(t => t.name == "DynamicWall(Clone)"));
+        g.Command("save").Command("load");
+        Assert.Equal(1, Play.All<Transform>().Count(t => t.name == "DynamicWall(Clone)"));
     }
 
     [Fact]
@@ -280,6 +282,10 @@ public class PlayTests
         Assert.False(Enemy.IsAlive());
         Assert.Equal(1, GameState.keys);
         Assert.Contains("> The Adventurer picked up a key\n", History);
+        // A corpse brought back by a load can't be hurt again and blocks nothing.
+        g.Command("save").Command("load").Run("wait 2.6", "press Mouse0", "wait 0.6", "hold W 1");
+        Assert.Equal(1, GameState.keys);
+        Assert.True(Play.Player.position.z > Enemy.transform.position.z);
     }
 
     [Fact]
@@ -306,6 +312,10 @@ public class PlayTests
         g.Run("press Mouse0");
         Assert.Equal(100, GameState.health);
         Assert.EndsWith("> Loaded\n", History);
+        g.Run("wait 2.6").Command("kill;respawn");
+        Assert.Equal("100", Play.Text("HealthCount"));
+        g.Command("impulse 11;tp 0,0,0");
+        Assert.Equal("100", Play.Text("HealthCount"));
     }
 
     [Fact]
@@ -382,7 +392,7 @@ public class PlayTests
         g.Run("wait 1");
         Assert.Equal(3, bats.Count(b => b.gameObject.activeSelf));
         g.Command("option cullEnemies,1").Run("wait 1");
-        Assert.Equal(new[] { false, false, true }, bats.Select(b => b.gameObject.activeSelf));
+        Assert.Equal(new[] { false, true, true }, bats.Select(b => b.gameObject.activeSelf));
         g.Run("wait 200");
         Assert.Contains("♪ SND_EERIE", g.Out.ToString());
     }

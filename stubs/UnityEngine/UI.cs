@@ -26,8 +26,10 @@ namespace UnityEngine.UI
     public class InputField : MonoBehaviour
     {
         internal bool focused;
+        string value = "";
 
-        public string text = "";
+        // A null text becomes "", as in Unity.
+        public string text { get => value; set => this.value = value ?? ""; }
         public bool interactable = true;
 
         public bool IsActive() => enabled && gameObject.activeInHierarchy;
