@@ -41,17 +41,17 @@ public static class SceneBuilder
         GameObject mainMenu = Ui("MainMenu", menu);
         Ui("VersionReadout", mainMenu, typeof(Text));
         Ui("CreditReadout", mainMenu, typeof(Text));
-        Ui("MainBookSpinner", mainMenu, typeof(RawImage));
+        Spinner("MainBookSpinner", mainMenu);
         GameObject optionsMenu = Ui("OptionsMenu", menu);
         foreach (string readout in new[] { "SoundVolume", "MusicVolume", "ShowCrosshair", "CullEnemies", "ShowShadows", "SimpleShaders", "MouseSensitivity", "DpadTurnSpeed", "DpadStatic", "DpadSide", "DpadSize", "DpadOpacity" })
         {
             Ui(readout + "Readout", optionsMenu, typeof(Text));
         }
-        Ui("OptionsBookSpinner", optionsMenu, typeof(RawImage));
+        Spinner("OptionsBookSpinner", optionsMenu);
         GameObject helpMenu = Ui("HelpMenu", menu);
         Ui("HelpText", helpMenu, typeof(Text));
         Ui("CreditsText", helpMenu, typeof(Text));
-        Ui("HelpBookSpinner", helpMenu, typeof(RawImage));
+        Spinner("HelpBookSpinner", helpMenu);
 
         GameObject hud = Ui("HUD", null);
         Ui("HealthBar", hud, typeof(RawImage));
@@ -130,11 +130,27 @@ public static class SceneBuilder
         sprite.GetComponent<BoxCollider>().size = new Vector3(4f, 8f, 4f);
         sprite.transform.SetParent(enemy.transform);
         store.prefabs[Constant.GO_ENEMY] = enemy;
-        var projectile = new GameObject("Projectile", typeof(ProjectileHandler), typeof(MeshRenderer), typeof(BoxCollider));
+        var projectile = new GameObject("Projectile", typeof(ProjectileHandler), typeof(MeshRenderer), typeof(BoxCollider), typeof(CycleUv));
+        projectile.GetComponent<CycleUv>().xSegments = 4;
+        projectile.GetComponent<CycleUv>().ySegments = 1;
+        projectile.GetComponent<CycleUv>().interval = 0.05f;
         projectile.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1.5f);
         projectile.GetComponent<BoxCollider>().isTrigger = true;
         store.prefabs[Constant.GO_PROJECTILE] = projectile;
         foreach (GameObject asset in store.prefabs.Where(p => p != null)) PlayerLoop.MakeAsset(asset);
+        // The window walls share their prefab's material, which scrolls.
+        var scroll = world.AddComponent<ScrollTexture>();
+        scroll.rateU = 0.1f;
+        scroll.mat = store.prefabs[Constant.GO_WINDOW].GetComponent<MeshRenderer>().sharedMaterial;
+    }
+
+    // A book spinner: its RawImage steps through a sheet of 4 by 2 frames.
+    static void Spinner(string name, GameObject parent)
+    {
+        var cycle = Ui(name, parent, typeof(RawImage), typeof(CycleUiTexture)).GetComponent<CycleUiTexture>();
+        cycle.xSegments = 4;
+        cycle.ySegments = 2;
+        cycle.interval = 0.1f;
     }
 
     static GameObject Ui(string name, GameObject parent, params Type[] components)

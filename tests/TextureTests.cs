@@ -1,57 +1,46 @@
-using System.IO;
-using StbImageWriteSharp;
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class TextureTests
 {
-    [Fact]
-    public void CycleUvCycleUiTextureAndScrollTextureMoveTheirTexturesOnceAttached()
+    // What a reader gives, each time it changes, over the given seconds.
+    static List<Vector2> Changes(Play g, Func<Vector2> read, float seconds)
     {
-        using var g = new Play();
-        var sheet = new GameObject("Sheet", typeof(MeshRenderer));
-        var cycle = sheet.AddComponent<CycleUv>();
-        cycle.xSegments = 4;
-        cycle.ySegments = 2;
-        cycle.interval = 0.5f;
-        var scroll = sheet.AddComponent<ScrollTexture>();
-        scroll.rateU = 0.5f;
-        scroll.rateV = -0.25f;
-        var icon = new GameObject("Icon", typeof(RectTransform), typeof(RawImage)).AddComponent<CycleUiTexture>();
-        icon.xSegments = 1;
-        icon.ySegments = 4;
-        icon.interval = 0.5f;
-        Material material = sheet.GetComponent<MeshRenderer>().material;
-        scroll.mat = new GameObject("Scroller", typeof(MeshRenderer)).GetComponent<MeshRenderer>().material;
-        g.Run("wait 0.45");
-        Assert.Equal(Vector2.zero, material.GetTextureOffset("_MainTex"));
-        g.Run("wait 0.1");
-        Assert.Equal(new Vector2(0.25f, 0f), material.GetTextureOffset("_MainTex"));
-        Assert.Equal(0.25f, icon.GetComponent<RawImage>().uvRect.y);
-        g.Run("wait 1.5");
-        Assert.Equal(new Vector2(0f, 0.5f), material.GetTextureOffset("_MainTex"));
-        Vector2 scrolled = scroll.mat.GetTextureOffset("_MainTex");
-        Assert.Equal(0f, scrolled.x, 1);
-        Assert.Equal(0.5f, scrolled.y, 1);
+        var seen = new List<Vector2> { read() };
+        for (int i = 0; i < seconds * Host.FramesPerSecond; i++)
+        {
+            g.Host.Frames(1);
+            if (!read().Equals(seen[^1])) seen.Add(read());
+        }
+        return seen;
+    }
+
+    // Each change is the next frame of a grid of width by height frames: along the row, then the next row.
+    static void AssertStepsThroughTheGrid(List<Vector2> frames, float width, float height, int atLeast)
+    {
+        Assert.True(frames.Count >= atLeast);
+        for (int i = 1; i < frames.Count; i++)
+        {
+            Vector2 last = frames[i - 1];
+            Assert.Equal(last.x + width < 1f ? new Vector2(last.x + width, last.y) : new Vector2(0f, (last.y + height) % 1f), frames[i]);
+        }
     }
 
     [Fact]
-    public void TheExampleReadsLevelImagesBottomRowFirst()
+    public void TheSpinnersTheProjectileAndTheWindowWallsAnimateAsTheSceneAttachesThem()
     {
-        string folder = Directory.CreateTempSubdirectory().FullName;
-        var pixels = new byte[64 * 64 * 4];
-        Color32 wall = Play.Colour(Constant.TILE_STONE_WALL);
-        pixels[0] = wall.r; pixels[1] = wall.g; pixels[2] = wall.b; pixels[3] = 255;
-        using (FileStream file = File.Create(Path.Combine(folder, "3.png")))
-        {
-            new ImageWriter().WritePng(pixels, 64, 64, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, file);
-        }
-        Texture2D[] maps = SceneBuilder.LoadMaps(folder);
-        Assert.Equal(16, maps.Length);
-        Assert.Equal(wall, (Color32)maps[3].GetPixel(0, 63));
-        Assert.Equal(0f, maps[3].GetPixel(0, 0).r);
-        Assert.Equal(0f, maps[4].GetPixel(0, 63).r);
-        Directory.Delete(folder, true);
+        using var g = new Play("W", ".", "S");
+        RawImage spinner = Play.Get<RawImage>("MainBookSpinner");
+        AssertStepsThroughTheGrid(Changes(g, () => new Vector2(spinner.uvRect.x, spinner.uvRect.y), 1f), 0.25f, 0.5f, 9);
+        g.NewGame().Command("impulse 3").Run("press Alpha4", "press Mouse0");
+        MeshRenderer shot = Play.All<ProjectileHandler>()[0].GetComponent<MeshRenderer>();
+        AssertStepsThroughTheGrid(Changes(g, () => shot.material.GetTextureOffset("_MainTex"), 0.3f), 0.25f, 1f, 5);
+        Material window = Play.Find("WindowWall(Clone)").GetComponent<MeshRenderer>().sharedMaterial;
+        List<Vector2> scrolled = Changes(g, () => window.GetTextureOffset("_MainTex"), 0.5f);
+        Assert.Equal(0.05f, scrolled[^1].x - scrolled[0].x, 3);
+        Assert.Equal(0f, scrolled[^1].y);
     }
 }

@@ -52,12 +52,15 @@ namespace UnityEngine
         public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture value) ? value : null;
     }
 
+    // As in Unity, a copy shares its prefab's material until `material` makes one of its own.
     public class Renderer : Component
     {
-        Material own;
+        Material shared;
+        internal Material own;
 
         public bool enabled = true;
-        public Material material { get => own ??= new Material(); set => own = value; }
+        public Material sharedMaterial => shared ??= new Material();
+        public Material material => own ??= shared = sharedMaterial.Copy();
     }
 
     public class MeshRenderer : Renderer

@@ -123,7 +123,7 @@ namespace UnityEngine
                     t.children = new List<Transform>();
                     t.parent = null;
                 }
-                if (made is Renderer renderer) renderer.material = renderer.material?.Copy();
+                if (made is Renderer renderer) renderer.own = null;
                 if (made is MonoBehaviour behaviour)
                 {
                     behaviour.started = false;
