@@ -40,7 +40,7 @@ public class Host
     public void Step(string line)
     {
         string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0 || words[0].StartsWith("#")) return;
+        if (words.Length == 0) return;
         string rest = line.Trim().Substring(words[0].Length).Trim();
         switch (words[0])
         {

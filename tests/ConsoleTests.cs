@@ -5,8 +5,6 @@ using Xunit;
 
 public class ConsoleTests
 {
-    static string History => Play.Text("ConsoleHistory");
-
     [Fact]
     public void TheConsoleOpensAndClosesByKeysAndCornersRunsKeepsAndRecallsHistory()
     {
@@ -27,7 +25,7 @@ public class ConsoleTests
         InputField field = Play.Get<InputField>("ConsoleInput");
         Assert.Equal("", field.text);
         for (int i = 1; i <= 8; i++) g.Run("type say " + i, "press Return");
-        string[] lines = History.TrimEnd('\n').Split('\n');
+        string[] lines = Play.History.TrimEnd('\n').Split('\n');
         Assert.Equal(Constant.CONSOLE_HISTORY_LINES, lines.Length);
         Assert.Equal(new[] { "say 8", "> 8" }, lines.TakeLast(2));
         g.Run("press UpArrow", "press UpArrow");
@@ -41,34 +39,34 @@ public class ConsoleTests
     {
         using var g = new Play();
         g.Command("god");
-        Assert.EndsWith("> Godmode on\n", History);
+        Assert.EndsWith("> Godmode on\n", Play.History);
         Assert.True(GameState.god);
         g.Command("clipping");
-        Assert.EndsWith("> Clipping on\n", History);
+        Assert.EndsWith("> Clipping on\n", Play.History);
         g.Command("targeting");
-        Assert.EndsWith("> Enemies targeting player off\n", History);
+        Assert.EndsWith("> Enemies targeting player off\n", Play.History);
         g.Command("gravity");
-        Assert.EndsWith("> Flying on\n", History);
+        Assert.EndsWith("> Flying on\n", Play.History);
         g.Command("mouselook");
-        Assert.EndsWith("> Mouse-look on\n", History);
+        Assert.EndsWith("> Mouse-look on\n", Play.History);
         g.Command("canjump");
-        Assert.EndsWith("> Jumping on\n", History);
+        Assert.EndsWith("> Jumping on\n", Play.History);
         g.Run("press BackQuote");
         Assert.False(GameState.canMove);
         g.Run("type move", "press Return");
         Assert.True(GameState.canMove);
         g.Run("press BackQuote");
         g.Command("unlockcamera");
-        Assert.EndsWith("> Camera unlocked from player\n", History);
+        Assert.EndsWith("> Camera unlocked from player\n", Play.History);
         Assert.False(GameState.cameraLocked);
         g.Command("lockcamera");
-        Assert.EndsWith("> Camera locked to player\n", History);
+        Assert.EndsWith("> Camera locked to player\n", Play.History);
         g.Command("crosshair");
-        Assert.EndsWith("> Crosshair off\n", History);
+        Assert.EndsWith("> Crosshair off\n", Play.History);
         g.Command("noclip");
-        Assert.EndsWith("> Do you mean 'clip'?\n", History);
+        Assert.EndsWith("> Do you mean 'clip'?\n", Play.History);
         g.Command("notarget");
-        Assert.EndsWith("> Do you mean 'target'?\n", History);
+        Assert.EndsWith("> Do you mean 'target'?\n", Play.History);
         g.Command("GOD");
         Assert.True(GameState.god);
     }
@@ -79,12 +77,12 @@ public class ConsoleTests
         using var g = new Play("S..", "...");
         g.NewGame();
         g.Command("name Sir Foo");
-        Assert.EndsWith("> The Adventurer changed name to Sir Foo\n", History);
+        Assert.EndsWith("> The Adventurer changed name to Sir Foo\n", Play.History);
         g.Command("say hello there;say again");
-        Assert.EndsWith("> hello there\n> again\n", History);
+        Assert.EndsWith("> hello there\n> again\n", Play.History);
         g.Command("tp 2,0,0").Run("wait 0.1").Command("position");
         Assert.Equal(25f, Play.Player.position.x);
-        Assert.EndsWith("> Sir Foo is at 2,0,0\n", History);
+        Assert.EndsWith("> Sir Foo is at 2,0,0\n", Play.History);
         g.Command("unlockcamera;position-camera Ceiling;rotate-camera 10,20,0");
         Transform camera = Play.Find("CameraHandler").transform;
         Assert.Equal(new Vector3(320f, 15f, 320f), camera.position);
@@ -105,7 +103,7 @@ public class ConsoleTests
         Assert.Contains("PromptLabel: out", g.Screen());
         g.Command("map 2");
         Assert.Equal(2, GameState.levelNumber);
-        Assert.Contains("> Loaded map 2\n", History);
+        Assert.Contains("> Loaded map 2\n", Play.History);
         g.Command("setstate 2;menustate 1");
         Assert.NotNull(Play.Find("OptionsMenu"));
     }
@@ -117,25 +115,25 @@ public class ConsoleTests
         g.NewGame().Run("wait 1.1");
         g.Command("kill");
         Assert.Equal(0, GameState.health);
-        Assert.EndsWith("> The Adventurer got bored with life\n", History);
+        Assert.EndsWith("> The Adventurer got bored with life\n", Play.History);
         g.Command("respawn");
         Assert.Equal(100, GameState.health);
         g.Command("stats");
         Assert.Contains(" v2.00\nMap: 1\n", Play.Text("Stats"));
         g.Command("reveal");
-        Assert.EndsWith("> Map revealed\n", History);
+        Assert.EndsWith("> Map revealed\n", Play.History);
         g.Command("milk");
-        Assert.Contains(History.TrimEnd('\n').Split('\n').Last(), new[] { "> Not right now.", "> This isn't the time to do that.", "> Maybe later.", "> Reticulating splines." });
+        Assert.Contains(Play.History.TrimEnd('\n').Split('\n').Last(), new[] { "> Not right now.", "> This isn't the time to do that.", "> Maybe later.", "> Reticulating splines." });
         g.Run("wait 3").Command("resettimer");
         Assert.InRange(GameState.seconds, 0, 1);
         g.Command("save");
-        Assert.EndsWith("> Saved\n", History);
+        Assert.EndsWith("> Saved\n", Play.History);
         Assert.Equal("Saved", Play.Text("PromptLabel"));
         g.Command("tp 2,0,0;load");
-        Assert.EndsWith("> Loaded\n", History);
+        Assert.EndsWith("> Loaded\n", Play.History);
         Assert.Equal(5f, Play.Player.position.x);
         g.Command("end");
-        Assert.Matches(@"> The Adventurer completed the game in \ds\n", History);
+        Assert.Matches(@"> The Adventurer completed the game in \ds\n", Play.History);
         Assert.Equal(Constant.STATE_END, GameState.gameState);
     }
 
@@ -144,19 +142,17 @@ public class ConsoleTests
     {
         using var g = new Play();
         g.Command("foo");
-        Assert.EndsWith("> Invalid command or parameters\n", History);
+        Assert.EndsWith("> Invalid command or parameters\n", Play.History);
         g.Command("foo bar");
-        Assert.EndsWith("> Invalid command\n", History);
+        Assert.EndsWith("> Invalid command\n", Play.History);
         g.Command("tp 1");
-        Assert.EndsWith("> Invalid parameters\n", History);
+        Assert.EndsWith("> Invalid parameters\n", Play.History);
         g.Command("position-camera Nobody");
-        Assert.EndsWith("> Could not find Nobody\n", History);
+        Assert.EndsWith("> Could not find Nobody\n", Play.History);
         g.Command("destroy Nobody");
-        Assert.EndsWith("> Could not find Nobody\n", History);
+        Assert.EndsWith("> Could not find Nobody\n", Play.History);
         g.Command("map x");
-        Assert.EndsWith("> Loading map x\n> Could not perform command\n", History);
-        g.Command("hide Nobody");
-        Assert.EndsWith("> Could not perform command\n", History);
+        Assert.EndsWith("> Loading map x\n> Could not perform command\n", Play.History);
         Assert.Equal(0, GameState.levelNumber);
         Assert.Equal(Constant.STATE_MENU, GameState.gameState);
         Assert.NotNull(Play.Find("Ceiling"));

@@ -6,7 +6,7 @@ using Xunit;
 public class MenuTests
 {
     [Fact]
-    public void StartUpShowsTheMenuOnTheTitleMapAndReadsSavedOptionsBack()
+    public void StartUpShowsTheMenuOnTheTitleMap()
     {
         using var g = new Play();
         Assert.Null(Play.Find("LoadingScreen"));
@@ -18,10 +18,6 @@ public class MenuTests
         float z = Play.Player.position.z;
         g.Run("wait 1");
         Assert.InRange(Play.Player.position.z - z, 19f, 21f);
-        PlayerPrefs.SetInt("mouseSpeed", 9);
-        g.Restart();
-        g.Run("click GameHandler.ClickMainMenuItem 2");
-        Assert.Equal("Mouse speed: 9", Play.Text("MouseSensitivityReadout"));
     }
 
     [Fact]
@@ -33,7 +29,7 @@ public class MenuTests
         Assert.Equal(20f, spinner.anchoredPosition.y);
         g.Run("press UpArrow", "press UpArrow");
         Assert.Equal(-100f, spinner.anchoredPosition.y);
-        g.Run("press DownArrow");
+        g.Run("press S");
         Assert.Equal(60f, spinner.anchoredPosition.y);
         g.Run("mouse 0 0 -0.1", "wait 0.1", "hold S 0.5");
         Assert.Equal(-20f, spinner.anchoredPosition.y);

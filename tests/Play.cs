@@ -95,6 +95,7 @@ public sealed class Play : IDisposable
     public static GameObject Find(string name) => GameObject.Find(name);
     public static T Get<T>(string name) => GameObject.Find(name).GetComponent<T>();
     public static string Text(string name) => Get<Text>(name).text;
+    public static string History => Text("ConsoleHistory");
     public static Transform Player => Find("PlayerHandler").transform;
     public static WorldHandler World => Get<WorldHandler>("WorldHandler");
     public static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();

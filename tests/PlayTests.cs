@@ -1,5 +1,4 @@
 using System;
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,7 +6,6 @@ using Xunit;
 
 public class PlayTests
 {
-    static string History => Play.Text("ConsoleHistory");
     static EnemyHandler Enemy => Play.All<EnemyHandler>().First();
     static Vector2 Offset(Component c) => c.GetComponentInChildren<MeshRenderer>().material.GetTextureOffset("_MainTex");
 
@@ -79,7 +77,7 @@ public class PlayTests
         g.Command("fly").Command("clip").Run("hold W 1");
         Assert.True(Play.Player.position.z > 30f);
         g.Command("clip").Command("tp -5,0,-5").Run("wait 3");
-        Assert.Contains("> The Adventurer fell out the map\n", History);
+        Assert.Contains("> The Adventurer fell out the map\n", Play.History);
         Assert.Equal(new Vector3(25f, 3.05f, 15f), Play.Player.position);
     }
 
@@ -91,7 +89,7 @@ public class PlayTests
         int mark = g.Mark();
         g.Run("hold W 0.6");
         Assert.Equal(1, GameState.keys);
-        Assert.Contains("> The Adventurer picked up a key\n", History);
+        Assert.Contains("> The Adventurer picked up a key\n", Play.History);
         Assert.Contains("KeyCount: 1", g.Screen());
         Assert.Contains("♪ SND_GRAB", g.Since(mark));
         Assert.True(Play.Get<RawImage>("PickupVignette").color.a > 0f);
@@ -281,7 +279,7 @@ public class PlayTests
         for (int i = 0; i < 50; i++) g.Run("press Mouse0", "wait 0.1");
         Assert.False(Enemy.IsAlive());
         Assert.Equal(1, GameState.keys);
-        Assert.Contains("> The Adventurer picked up a key\n", History);
+        Assert.Contains("> The Adventurer picked up a key\n", Play.History);
         // A corpse brought back by a load can't be hurt again and blocks nothing.
         g.Command("save").Command("load").Run("wait 2.6", "press Mouse0", "wait 0.6", "hold W 1");
         Assert.Equal(1, GameState.keys);
@@ -311,7 +309,7 @@ public class PlayTests
         Assert.Equal(85f, camera.localEulerAngles.z, 3);
         g.Run("press Mouse0");
         Assert.Equal(100, GameState.health);
-        Assert.EndsWith("> Loaded\n", History);
+        Assert.EndsWith("> Loaded\n", Play.History);
         g.Run("wait 2.6").Command("kill;respawn");
         Assert.Equal("100", Play.Text("HealthCount"));
         g.Command("impulse 11;tp 0,0,0");
@@ -362,7 +360,7 @@ public class PlayTests
         Assert.Equal(Constant.WALL_COLOUR, map.GetPixel(0, 5));
         PlayerPrefs.SetString("version", "v1.00");
         g.Run("wait 3", "press F9");
-        Assert.Contains("> Loaded data is from a different version: v1.00 vs v2.00\n", History);
+        Assert.Contains("> Loaded data is from a different version: v1.00 vs v2.00\n", Play.History);
     }
 
     [Fact]
@@ -370,7 +368,7 @@ public class PlayTests
     {
         using var g = new Play("R", "S");
         g.NewGame().Run("press Mouse0");
-        Assert.Contains("completed the game in", History);
+        Assert.Contains("completed the game in", Play.History);
         bool joke = DateTime.Now.Month == 4 && DateTime.Now.Day == 1;
         Assert.Equal(joke ? "CONGLATURATION !!!" : "Congratulations!", Play.Text("TransitionTitle"));
         Assert.Contains("♪ MUSIC_DONE", g.Out.ToString());

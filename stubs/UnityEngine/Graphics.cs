@@ -91,7 +91,7 @@ namespace UnityEngine
     {
         Mesh own;
 
-        public Mesh mesh { get => own ??= new Mesh(); set => own = value; }
+        public Mesh mesh => own ??= new Mesh();
     }
 
     public enum LightShadows { None, Hard }
@@ -127,11 +127,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
-            if (clip == null)
-            {
-                Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-                return;
-            }
             speaker.WriteLine("♪ " + clip.name);
             playingUntil = Math.Max(playingUntil, Time.time + clip.length);
         }

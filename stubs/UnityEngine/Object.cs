@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -21,7 +20,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && this == null;
         public override int GetHashCode() => base.GetHashCode();
 
@@ -31,16 +29,11 @@ namespace UnityEngine
             if (obj != null) PlayerLoop.pendingDestroy.Add(obj);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        public static GameObject Instantiate(GameObject original, Transform parent)
         {
-            GameObject source = original as GameObject ?? (original as Component).gameObject;
-            var copies = new Dictionary<Object, Object>();
-            source.CloneTree(parent, copies).name += "(Clone)";
-            foreach (Object made in copies.Values)
-            {
-                if (made is Component component) component.RemapReferences(copies);
-            }
-            return (T)copies[original];
+            GameObject copy = original.CloneTree(parent);
+            copy.name += "(Clone)";
+            return copy;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -105,17 +98,15 @@ namespace UnityEngine
         // Finds active objects only, as Unity does.
         public static GameObject Find(string name) => PlayerLoop.SceneObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
-        internal GameObject CloneTree(Transform parent, Dictionary<Object, Object> copies)
+        internal GameObject CloneTree(Transform parent)
         {
             var copy = (GameObject)ShallowCopy();
-            copies[this] = copy;
             copy.isAsset = false;
             copy.components = new List<Component>();
             foreach (Component component in components.Where(c => !c.destroyed))
             {
                 var made = (Component)component.ShallowCopy();
                 made.gameObject = copy;
-                copies[component] = made;
                 copy.components.Add(made);
                 if (made is Transform t)
                 {
@@ -132,7 +123,7 @@ namespace UnityEngine
             }
             if (parent == null) PlayerLoop.roots.Add(copy);
             else copy.transform.SetParent(parent);
-            foreach (Transform child in transform.children) child.gameObject.CloneTree(copy.transform, copies);
+            foreach (Transform child in transform.children) child.gameObject.CloneTree(copy.transform);
             return copy;
         }
     }
@@ -141,22 +132,10 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
+        public override string name => gameObject.name;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-
-        // A copied component keeps pointing at objects of its own copy, not the original's.
-        internal void RemapReferences(Dictionary<Object, Object> copies)
-        {
-            for (Type type = GetType(); type != typeof(Component); type = type.BaseType)
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.GetValue(this) is Object value && copies.TryGetValue(value, out Object made)) field.SetValue(this, made);
-                }
-            }
-        }
     }
 
     public class Behaviour : Component

@@ -55,13 +55,11 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = new(1f, 1f, 1f);
 
         internal override IEnumerable<Box> Boxes()
         {
-            Vector3 scale = transform.lossyScale;
-            yield return new Box(transform.position + Vector3.Scale(center, scale), Vector3.Scale(size, scale));
+            yield return new Box(transform.position, Vector3.Scale(size, transform.lossyScale));
         }
     }
 
@@ -95,18 +93,17 @@ namespace UnityEngine
         }
     }
 
-    // An upright box from radius, height and center.
+    // An upright box from radius and height.
     public class CharacterController : Collider
     {
         public float radius = 0.5f;
         public float height = 2f;
-        public Vector3 center;
 
         public bool isGrounded { get; private set; }
 
         internal override IEnumerable<Box> Boxes()
         {
-            yield return new Box(transform.position + center, new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f));
+            yield return new Box(transform.position, new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f));
         }
 
         // One axis at a time; a step that would newly overlap another collider is not taken.
@@ -142,8 +139,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Transform transform => collider == null ? null : collider.transform;
     }
 
@@ -180,7 +175,7 @@ namespace UnityEngine
                     if (t >= 0f && t <= maxDistance && t < best)
                     {
                         best = t;
-                        hitInfo = new RaycastHit { collider = collider, point = origin + d * t, distance = t };
+                        hitInfo = new RaycastHit { collider = collider };
                     }
                 }
             }
