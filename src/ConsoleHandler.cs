@@ -18,10 +18,10 @@ public class ConsoleHandler : MonoBehaviour {
     public InputField console;
 
     /// <summary>
-    /// An index into consoleHistory. It is reset to CONSOLE_HISTORY_LINES after a send, so the
-    /// first Up press lands on the newest line.
+    /// An index into consoleHistory. It starts at CONSOLE_HISTORY_LINES and is reset to it after a
+    /// send, so the first Up press lands on the newest line.
     /// </summary>
-    private byte lastCommandIndex;
+    private byte lastCommandIndex = Constant.CONSOLE_HISTORY_LINES;
     
     private string[] consoleHistory;
 

@@ -891,7 +891,7 @@ public class GameHandler : MonoBehaviour
                         }
                         return true;
                     case "show":
-                        MeshRenderer showTarget = GameObject.Find(parameters).GetComponent<MeshRenderer>();
+                        MeshRenderer showTarget = GameObject.Find(parameters)?.GetComponent<MeshRenderer>();
                         if (showTarget == null)
                         {
                             consoleHandler.Say(GameState.language.GetText("errorNoTarget") + " " + parameters);
@@ -902,7 +902,7 @@ public class GameHandler : MonoBehaviour
                         }
                         return true;
                     case "hide":
-                        MeshRenderer hideTarget = GameObject.Find(parameters).GetComponent<MeshRenderer>();
+                        MeshRenderer hideTarget = GameObject.Find(parameters)?.GetComponent<MeshRenderer>();
                         if (hideTarget == null)
                         {
                             consoleHandler.Say(GameState.language.GetText("errorNoTarget") + " " + parameters);
@@ -997,9 +997,8 @@ public class GameHandler : MonoBehaviour
             default:
                 return false;
         }
-        // Impulses 1 to 9 change the inventory but still return false. Only the hurt impulses 10
-        // to 13 report success.
-        return false;
+        // Every known impulse reports success; an unknown one returned false above.
+        return true;
     }
 
     // Update the statistics

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Builds a 64 by 64 tile level from a map image: static walls become one merged mesh, everything
@@ -521,7 +522,7 @@ public class WorldHandler : MonoBehaviour
 					EnemyHandler enemy = mapEntities[i, k].GetComponent<EnemyHandler>();
 					if(enemy != null)
 					{
-						string serialisedEnemy = i + "," + k + ":" + enemy.transform.position.x + "," + enemy.transform.position.y + "," + enemy.transform.position.z + "," + (enemy.IsAgrod() ? 1 : 0) + "," + enemy.GetHealth() + ";";
+						string serialisedEnemy = i + "," + k + ":" + enemy.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + enemy.transform.position.y.ToString(CultureInfo.InvariantCulture) + "," + enemy.transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + (enemy.IsAgrod() ? 1 : 0) + "," + enemy.GetHealth() + ";";
 						serialisedEnemies += serialisedEnemy;
 					}
 				}
@@ -531,8 +532,8 @@ public class WorldHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Requires the same map to be loaded first; parsing uses the current culture, as serialising
-	/// did.
+	/// Requires the same map to be loaded first; positions are read in the invariant culture, as
+	/// serialising wrote them.
 	/// </summary>
 	public void DeserialiseEnemies(string serialisedEnemies)
 	{
@@ -549,7 +550,7 @@ public class WorldHandler : MonoBehaviour
 			int z = int.Parse(position[1]);
 			EnemyHandler enemy = mapEntities[x, z].GetComponent<EnemyHandler>();
 			string[] attributes = val[1].Split(',');
-			Vector3 location = new Vector3(float.Parse(attributes[0]), float.Parse(attributes[1]), float.Parse(attributes[2]));
+			Vector3 location = new Vector3(float.Parse(attributes[0], CultureInfo.InvariantCulture), float.Parse(attributes[1], CultureInfo.InvariantCulture), float.Parse(attributes[2], CultureInfo.InvariantCulture));
 			enemy.transform.position = location;
 			enemy.SetAgrod(attributes[3].Equals("1"));
 			enemy.SetHealth(int.Parse(attributes[4]));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -337,8 +338,10 @@ public class PlayTests
     public void ASaveComesBackOnTheRebuiltLevelAfterARestart()
     {
         using var g = new Play("#..", "...", "o..", "...", "k..", "S..");
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma, which the save must not split on
         g.NewGame().Run("hold W 0.4", "wait 1");
         for (int i = 0; i < 10; i++) g.Run("press Mouse0", "wait 0.1");
+        Enemy.transform.position += new Vector3(0.25f, 0f, 0f);
         g.Command("impulse 11").Run("mouse 18 0", "wait 0.1", "press F5");
         Vector3 position = Play.Player.position, ogre = Enemy.transform.position;
         int health = GameState.health;
