@@ -4,7 +4,7 @@ public class GeneralUtil
 {
 	public static float ATanFull(float adjacent, float opposite)
 	{
-		return 180f + Mathf.Atan2(adjacent, opposite) / 0.017453292f;
+		return 180f + Mathf.Atan2(adjacent, opposite) / Mathf.Deg2Rad;
 	}
 
 	/// <summary>
@@ -13,55 +13,28 @@ public class GeneralUtil
 	/// </summary>
 	public static string StringifyTimePlayed(int totalSeconds)
 	{
-		int num = totalSeconds / 86400;
-		int num2 = totalSeconds % 86400;
-		int num3 = num2 / 3600;
-		int num4 = num2 % 3600;
-		int num5 = num4 / 60;
-		int num6 = num4 % 60;
-		bool flag = num > 0;
+		int days = totalSeconds / 86400;
+		int secondsOfDay = totalSeconds % 86400;
+		int hours = secondsOfDay / 3600;
+		int secondsOfHour = secondsOfDay % 3600;
+		int minutes = secondsOfHour / 60;
+		int seconds = secondsOfHour % 60;
 		string result;
-		if (flag)
+		if (days > 0)
 		{
-			result = string.Concat(new string[]
-			{
-				num.ToString(),
-				"d ",
-				num3.ToString(),
-				"h ",
-				num5.ToString(),
-				"m ",
-				num6.ToString(),
-				"s"
-			});
+			result = days + "d " + hours + "h " + minutes + "m " + seconds + "s";
+		}
+		else if (hours > 0)
+		{
+			result = hours + "h " + minutes + "m " + seconds + "s";
+		}
+		else if (minutes > 0)
+		{
+			result = minutes + "m " + seconds + "s";
 		}
 		else
 		{
-			bool flag2 = num3 > 0;
-			if (flag2)
-			{
-				result = string.Concat(new string[]
-				{
-					num3.ToString(),
-					"h ",
-					num5.ToString(),
-					"m ",
-					num6.ToString(),
-					"s"
-				});
-			}
-			else
-			{
-				bool flag3 = num5 > 0;
-				if (flag3)
-				{
-					result = num5.ToString() + "m " + num6.ToString() + "s";
-				}
-				else
-				{
-					result = num6.ToString() + "s";
-				}
-			}
+			result = seconds + "s";
 		}
 		return result;
 	}
@@ -71,23 +44,18 @@ public class GeneralUtil
 	/// </summary>
 	public static string GetDpadSizeReadout(int size)
 	{
-		bool flag = size == 2;
 		string result;
-		if (flag)
+		if (size == Constant.DPAD_SIZE_LARGE)
 		{
 			result = GameState.language.GetText("large");
 		}
+		else if (size == Constant.DPAD_SIZE_MEDIUM)
+		{
+			result = GameState.language.GetText("medium");
+		}
 		else
 		{
-			bool flag2 = size == 1;
-			if (flag2)
-			{
-				result = GameState.language.GetText("medium");
-			}
-			else
-			{
-				result = GameState.language.GetText("small");
-			}
+			result = GameState.language.GetText("small");
 		}
 		return result;
 	}
