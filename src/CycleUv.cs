@@ -29,41 +29,34 @@ public class CycleUv : MonoBehaviour
 		this.mat = base.GetComponent<Renderer>().material;
 		this.mat.SetTextureOffset("_MainTex", Vector2.zero);
 		// Segment counts of zero or less become 1 so the divisions below never divide by zero.
-		bool flag = this.xSegments <= 0;
-		if (flag)
+		if (this.xSegments <= 0)
 		{
 			this.xSegments = 1;
 		}
-		bool flag2 = this.ySegments <= 0;
-		if (flag2)
+		if (this.ySegments <= 0)
 		{
 			this.ySegments = 1;
 		}
-		this.xDivision = 1f / (float)this.xSegments;
-		this.yDivision = 1f / (float)this.ySegments;
+		this.xDivision = 1f / this.xSegments;
+		this.yDivision = 1f / this.ySegments;
 	}
 
 	private void Update()
 	{
 		this.time += Time.deltaTime;
-		bool flag = this.time >= this.interval;
-		if (flag)
+		if (this.time >= this.interval)
 		{
 			this.time = 0f;
-			bool flag2 = this.xSegments > 1;
-			if (flag2)
+			if (this.xSegments > 1)
 			{
 				this.u++;
-				bool flag3 = this.u >= this.xSegments;
-				if (flag3)
+				if (this.u >= this.xSegments)
 				{
 					this.u = 0;
-					bool flag4 = this.ySegments > 1;
-					if (flag4)
+					if (this.ySegments > 1)
 					{
 						this.v++;
-						bool flag5 = this.v >= this.ySegments;
-						if (flag5)
+						if (this.v >= this.ySegments)
 						{
 							this.v = 0;
 						}
@@ -74,18 +67,16 @@ public class CycleUv : MonoBehaviour
 			{
 				// A single column advances rows only; with both counts at 1 the offset never
 				// moves.
-				bool flag6 = this.xSegments == 1 && this.ySegments > 1;
-				if (flag6)
+				if (this.xSegments == 1 && this.ySegments > 1)
 				{
 					this.v++;
-					bool flag7 = this.v >= this.ySegments;
-					if (flag7)
+					if (this.v >= this.ySegments)
 					{
 						this.v = 0;
 					}
 				}
 			}
-			this.mat.SetTextureOffset("_MainTex", new Vector2((float)this.u * this.xDivision, (float)this.v * this.yDivision));
+			this.mat.SetTextureOffset("_MainTex", new Vector2(this.u * this.xDivision, this.v * this.yDivision));
 		}
 	}
 }

@@ -18,31 +18,21 @@ public class ScrollTexture : MonoBehaviour
 		this.scrollV += this.rateV * Time.deltaTime;
 		// Wraps each offset back into the 0 to 1 range by one step per frame; a rate above one
 		// unit per frame leaves it outside until later frames catch up.
-		bool flag = this.scrollU < 0f;
-		if (flag)
+		if (this.scrollU < 0f)
 		{
 			this.scrollU += 1f;
 		}
-		else
+		else if (this.scrollU > 1f)
 		{
-			bool flag2 = this.scrollU > 1f;
-			if (flag2)
-			{
-				this.scrollU -= 1f;
-			}
+			this.scrollU -= 1f;
 		}
-		bool flag3 = this.scrollV < 0f;
-		if (flag3)
+		if (this.scrollV < 0f)
 		{
 			this.scrollV += 1f;
 		}
-		else
+		else if (this.scrollV > 1f)
 		{
-			bool flag4 = this.scrollV > 1f;
-			if (flag4)
-			{
-				this.scrollV -= 1f;
-			}
+			this.scrollV -= 1f;
 		}
 		this.mat.SetTextureOffset("_MainTex", new Vector2(this.scrollU, this.scrollV));
 	}
