@@ -11,128 +11,128 @@ public class TileUtil
 		int result;
 		switch (colour)
 		{
-		case 4278190208u:
-			result = -4;
+		case 0xFF000080u:
+			result = Constant.TILE_STATUE;
 			break;
-		case 4278190335u:
-			result = 10;
+		case 0xFF0000FFu:
+			result = Constant.TILE_OPEN_DOOR;
 			break;
-		case 4278206528u:
-			result = 15;
+		case 0xFF004040u:
+			result = Constant.TILE_PREVIOUS_LEVEL;
 			break;
-		case 4278206592u:
-			result = -16;
+		case 0xFF004080u:
+			result = Constant.TILE_DEMON;
 			break;
-		case 4278222848u:
-			result = 12;
+		case 0xFF008000u:
+			result = Constant.TILE_SLIME_WALL;
 			break;
-		case 4278222976u:
-			result = -14;
+		case 0xFF008080u:
+			result = Constant.TILE_GHOSTIE;
 			break;
-		case 4278223103u:
-			result = 14;
+		case 0xFF0080FFu:
+			result = Constant.TILE_NEXT_LEVEL;
 			break;
-		case 4278255360u:
-			result = 20;
+		case 0xFF00FF00u:
+			result = Constant.TILE_RINA_MESSAGE_WALL;
 			break;
-		case 4278255488u:
-			result = -2;
+		case 0xFF00FF80u:
+			result = Constant.TILE_POTION;
 			break;
-		case 4278255615u:
-			result = 17;
+		case 0xFF00FFFFu:
+			result = Constant.TILE_END_MESSAGE_WALL;
 			break;
-		case 4278255873u:
-			result = -18;
+		case 0xFF010101u:
+			result = Constant.TILE_OUTSIDE_MAP;
 			break;
-		case 4282400832u:
-			result = 2;
+		case 0xFF404040u:
+			result = Constant.TILE_TORCH_WALL;
 			break;
-		case 4282400896u:
-			result = -8;
+		case 0xFF404080u:
+			result = Constant.TILE_RINA;
 			break;
-		case 4282417216u:
-			result = 21;
+		case 0xFF408040u:
+			result = Constant.TILE_STATUE_WALL;
 			break;
-		case 4282449919u:
-			result = 23;
+		case 0xFF40FFFFu:
+			result = Constant.TILE_DOPEFISH_WALL;
 			break;
-		case 4286578688u:
-			result = 3;
+		case 0xFF800000u:
+			result = Constant.TILE_WOODEN_DOOR;
 			break;
-		case 4286578816u:
-			result = -13;
+		case 0xFF800080u:
+			result = Constant.TILE_OGRE;
 			break;
-		case 4286595072u:
-			result = 8;
+		case 0xFF804000u:
+			result = Constant.TILE_SWITCH_2_UP;
 			break;
-		case 4286595136u:
-			result = 22;
+		case 0xFF804040u:
+			result = Constant.TILE_WATER_WALL;
 			break;
-		case 4286595200u:
-			result = -6;
+		case 0xFF804080u:
+			result = Constant.TILE_PAINT_CAN;
 			break;
-		case 4286595327u:
-			result = 7;
+		case 0xFF8040FFu:
+			result = Constant.TILE_METAL_DOOR_2;
 			break;
-		case 4286611456u:
-			result = 5;
+		case 0xFF808000u:
+			result = Constant.TILE_SWITCH_1_UP;
 			break;
-		case 4286611584u:
-			result = -12;
+		case 0xFF808080u:
+			result = Constant.TILE_BAT;
 			break;
-		case 4286611648u:
-			result = 27;
+		case 0xFF8080C0u:
+			result = Constant.TILE_PICTURE3;
 			break;
-		case 4286611711u:
-			result = 4;
+		case 0xFF8080FFu:
+			result = Constant.TILE_METAL_DOOR_1;
 			break;
-		case 4286627968u:
-			result = 26;
+		case 0xFF80C080u:
+			result = Constant.TILE_PICTURE2;
 			break;
-		case 4286628032u:
-			result = -10;
+		case 0xFF80C0C0u:
+			result = Constant.TILE_PILLAR;
 			break;
-		case 4286644096u:
-			result = -7;
+		case 0xFF80FF80u:
+			result = Constant.TILE_SLIME;
 			break;
-		case 4286644223u:
-			result = 18;
+		case 0xFF80FFFFu:
+			result = Constant.TILE_WARNING_WALL;
 			break;
-		case 4290805888u:
-			result = 25;
+		case 0xFFC08080u:
+			result = Constant.TILE_PICTURE1;
 			break;
-		case 4290822272u:
-			result = -5;
+		case 0xFFC0C080u:
+			result = Constant.TILE_CAULDRON;
 			break;
-		case 4290822336u:
-			result = 16;
+		case 0xFFC0C0C0u:
+			result = Constant.TILE_BLOOD_WALL;
 			break;
-		case 4294901760u:
-			result = 19;
+		case 0xFFFF0000u:
+			result = Constant.TILE_KING_MESSAGE_WALL;
 			break;
-		case 4294901888u:
-			result = -9;
+		case 0xFFFF0080u:
+			result = Constant.TILE_SECRET_WALL;
 			break;
-		case 4294902015u:
-			result = 13;
+		case 0xFFFF00FFu:
+			result = Constant.TILE_MYSTIC_WALL;
 			break;
-		case 4294918272u:
-			result = -3;
+		case 0xFFFF4080u:
+			result = Constant.TILE_WAND;
 			break;
-		case 4294934592u:
-			result = 11;
+		case 0xFFFF8040u:
+			result = Constant.TILE_WINDOW_WALL;
 			break;
-		case 4294934656u:
-			result = -15;
+		case 0xFFFF8080u:
+			result = Constant.TILE_SNAKE;
 			break;
-		case 4294967040u:
-			result = -11;
+		case 0xFFFFFF00u:
+			result = Constant.TILE_SPAWN;
 			break;
-		case 4294967168u:
-			result = -1;
+		case 0xFFFFFF80u:
+			result = Constant.TILE_KEY;
 			break;
-		case 4294967295u:
-			result = 1;
+		case 0xFFFFFFFFu:
+			result = Constant.TILE_STONE_WALL;
 			break;
 		default:
 			result = 0;
@@ -148,15 +148,14 @@ public class TileUtil
 	public static Vector2 GetTileUv(int tile)
 	{
 		// Tile 0 falls to the negative branch and gets (0, 0.5).
-		bool flag = tile > 0;
 		Vector2 result;
-		if (flag)
+		if (tile > 0)
 		{
-			result = new Vector2((float)(tile % 8) * 0.125f, (float)(tile / 8) * 0.125f);
+			result = new Vector2(tile % Constant.TILES_ACROSS_SHEET * Constant.SHEET_TILE_SIZE, tile / Constant.TILES_ACROSS_SHEET * Constant.SHEET_TILE_SIZE);
 		}
 		else
 		{
-			result = new Vector2((float)(-tile % 8) * 0.125f, (float)(-tile / 8) * 0.125f + 0.5f);
+			result = new Vector2(-tile % Constant.TILES_ACROSS_SHEET * Constant.SHEET_TILE_SIZE, -tile / Constant.TILES_ACROSS_SHEET * Constant.SHEET_TILE_SIZE + 0.5f);
 		}
 		return result;
 	}
@@ -169,36 +168,36 @@ public class TileUtil
 		Color result;
 		switch (tile)
 		{
-		case -17:
-		case -10:
-		case -7:
-		case -6:
-		case -5:
-		case -4:
+		case Constant.TILE_PUNCHED_STATUE:
+		case Constant.TILE_PILLAR:
+		case Constant.TILE_SLIME:
+		case Constant.TILE_PAINT_CAN:
+		case Constant.TILE_CAULDRON:
+		case Constant.TILE_STATUE:
 			result = Constant.OBJECT_COLOUR;
 			break;
-		case -16:
-		case -15:
-		case -14:
-		case -13:
-		case -12:
-		case -11:
-		case -3:
-		case -2:
-		case -1:
+		case Constant.TILE_DEMON:
+		case Constant.TILE_SNAKE:
+		case Constant.TILE_GHOSTIE:
+		case Constant.TILE_OGRE:
+		case Constant.TILE_BAT:
+		case Constant.TILE_SPAWN:
+		case Constant.TILE_WAND:
+		case Constant.TILE_POTION:
+		case Constant.TILE_KEY:
 		case 0:
 			result = Constant.INVISIBLE_COLOUR;
 			break;
-		case -9:
-		case 11:
+		case Constant.TILE_SECRET_WALL:
+		case Constant.TILE_WINDOW_WALL:
 			result = Constant.WINDOW_COLOUR;
 			break;
-		case 3:
+		case Constant.TILE_WOODEN_DOOR:
 			result = Constant.WOODEN_DOOR_COLOUR;
 			break;
-		case 10:
-		case 14:
-		case 15:
+		case Constant.TILE_OPEN_DOOR:
+		case Constant.TILE_NEXT_LEVEL:
+		case Constant.TILE_PREVIOUS_LEVEL:
 			result = Constant.LEVEL_BOUND_COLOUR;
 			break;
 		default:
@@ -214,7 +213,7 @@ public class TileUtil
 	public static bool TileIsSolid(int tile)
 	{
 		bool result;
-		if (tile != -18)
+		if (tile != Constant.TILE_OUTSIDE_MAP)
 		{
 			if (tile <= 0)
 			{
@@ -222,7 +221,7 @@ public class TileUtil
 			}
 			else
 			{
-				result = ((tile < 3 || tile > 9) && tile != 21);
+				result = ((tile < Constant.TILE_WOODEN_DOOR || tile > Constant.TILE_SWITCH_2_DOWN) && tile != Constant.TILE_STATUE_WALL);
 			}
 		}
 		else
