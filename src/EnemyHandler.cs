@@ -52,42 +52,42 @@ public class EnemyHandler : MonoBehaviour
 
         // Seeds the movement check so the first comparison does not report movement that never
         // happened.
-        lastPositionX = (int)(transform.position.x * 100f);
-        lastPositionZ = (int)(transform.position.z * 100f);
+        lastPositionX = (int)(transform.position.x * Constant.FLOAT_BLOAT);
+        lastPositionZ = (int)(transform.position.z * Constant.FLOAT_BLOAT);
 
-        seeTime = 0.25f;
+        seeTime = Constant.ENEMY_SEE_TIMEOUT;
 
         switch (type)
         {
-            case -12:
-                agroSoundId = 11;
-                dieSoundId = 12;
-                hitSoundId = 13;
-                walkSoundId = 14;
+            case Constant.TILE_BAT:
+                agroSoundId = Constant.SND_BAT_AGRO;
+                dieSoundId = Constant.SND_BAT_DIE;
+                hitSoundId = Constant.SND_BAT_HIT;
+                walkSoundId = Constant.SND_BAT_WALK;
                 break;
-            case -13:
-                agroSoundId = 15;
-                dieSoundId = 16;
-                hitSoundId = 17;
-                walkSoundId = 18;
+            case Constant.TILE_OGRE:
+                agroSoundId = Constant.SND_OGRE_AGRO;
+                dieSoundId = Constant.SND_OGRE_DIE;
+                hitSoundId = Constant.SND_OGRE_HIT;
+                walkSoundId = Constant.SND_OGRE_WALK;
                 break;
-            case -14:
-                agroSoundId = 19;
-                dieSoundId = 20;
-                hitSoundId = 21;
-                walkSoundId = -1;
+            case Constant.TILE_GHOSTIE:
+                agroSoundId = Constant.SND_GHOSTIE_AGRO;
+                dieSoundId = Constant.SND_GHOSTIE_DIE;
+                hitSoundId = Constant.SND_GHOSTIE_HIT;
+                walkSoundId = Constant.INVALID;
                 break;
-            case -15:
-                agroSoundId = 23;
-                dieSoundId = 24;
-                hitSoundId = 25;
-                walkSoundId = 26;
+            case Constant.TILE_SNAKE:
+                agroSoundId = Constant.SND_SNAKE_AGRO;
+                dieSoundId = Constant.SND_SNAKE_DIE;
+                hitSoundId = Constant.SND_SNAKE_HIT;
+                walkSoundId = Constant.SND_SNAKE_WALK;
                 break;
-            case -16:
-                agroSoundId = 27;
-                dieSoundId = 28;
-                hitSoundId = 29;
-                walkSoundId = 30;
+            case Constant.TILE_DEMON:
+                agroSoundId = Constant.SND_DEMON_AGRO;
+                dieSoundId = Constant.SND_DEMON_DIE;
+                hitSoundId = Constant.SND_DEMON_HIT;
+                walkSoundId = Constant.SND_DEMON_WALK;
                 break;
             default:
                 Debug.LogWarning("Should not be trying to get sound effects for index: " + type);
@@ -107,7 +107,7 @@ public class EnemyHandler : MonoBehaviour
             // Dead, don't attack, let something else
             if (GameState.enemyAttackingPlayer == index) 
             {
-                GameState.enemyAttackingPlayer = -1;
+                GameState.enemyAttackingPlayer = Constant.INVALID;
             }
         }
 	}
@@ -116,25 +116,25 @@ public class EnemyHandler : MonoBehaviour
 	{
 		if (agrod && hurtTime <= 0f && GameState.health > 0 && !GameState.usingConsole)
 		{
-            if (Vector3.Distance(transform.position, new Vector3(playerHandler.transform.position.x, transform.position.y, playerHandler.transform.position.z)) > 7f)
+            if (Vector3.Distance(transform.position, new Vector3(playerHandler.transform.position.x, transform.position.y, playerHandler.transform.position.z)) > Constant.ENEMY_MIN_DISTANCE)
 			{
 				transform.LookAt(new Vector3(playerHandler.transform.position.x, transform.position.y, playerHandler.transform.position.z));
 				controller.Move(transform.forward * runSpeed * Time.deltaTime);
 				// Resetting while chasing gives the player a 0.5 s grace period after the enemy
 				// comes into range before the first hit.
-				attackTime = 0.5f;
+				attackTime = Constant.ENEMY_ATTACK_TIMEOUT;
                 if (GameState.enemyAttackingPlayer == index)
                 {
-                    GameState.enemyAttackingPlayer = -1;
+                    GameState.enemyAttackingPlayer = Constant.INVALID;
                 }
             }
 			else
 			{
 				// Close enough to attack
-				if (GameState.enemyAttackingPlayer == -1)
+				if (GameState.enemyAttackingPlayer == Constant.INVALID)
 				{
 				    // Hold this enemy in place in front while attacking, until player dies or moves away
-                    Vector3 pos = playerHandler.transform.position + playerHandler.transform.forward * 5f;
+                    Vector3 pos = playerHandler.transform.position + playerHandler.transform.forward * Constant.ENEMY_STICK_DISTANCE;
                     transform.position = new Vector3(pos.x, transform.position.y, pos.z);
                     GameState.enemyAttackingPlayer = index;
 				}
@@ -146,7 +146,7 @@ public class EnemyHandler : MonoBehaviour
 				else
 				{
 					gameHandler.Impulse(damageImpulse);
-					attackTime = 0.5f;
+					attackTime = Constant.ENEMY_ATTACK_TIMEOUT;
 				}
 			}
 		}
@@ -173,7 +173,7 @@ public class EnemyHandler : MonoBehaviour
 					agrod = true;
 				}
 			}
-			seeTime = 0.25f;
+			seeTime = Constant.ENEMY_SEE_TIMEOUT;
 		}
 
 		if (moveCheckTime > 0f)
@@ -185,10 +185,10 @@ public class EnemyHandler : MonoBehaviour
 			// Positions are compared as whole hundredths of a unit, so drift under 0.01 within the
 			// 0.1 s window does not count as walking. For example, x moving from 1.234 to 1.238
 			// stays at 123.
-			moving = lastPositionX != (int)(transform.position.x * 100f) || lastPositionZ != (int)(transform.position.z * 100f);
-			lastPositionX = (int)(transform.position.x * 100f);
-			lastPositionZ = (int)(transform.position.z * 100f);
-			moveCheckTime = 0.1f;
+			moving = lastPositionX != (int)(transform.position.x * Constant.FLOAT_BLOAT) || lastPositionZ != (int)(transform.position.z * Constant.FLOAT_BLOAT);
+			lastPositionX = (int)(transform.position.x * Constant.FLOAT_BLOAT);
+			lastPositionZ = (int)(transform.position.z * Constant.FLOAT_BLOAT);
+			moveCheckTime = Constant.ENEMY_MOVE_CHECK_TIMEOUT;
 		}
 
 		if (moving)
@@ -200,7 +200,7 @@ public class EnemyHandler : MonoBehaviour
 			else
 			{
 				PlaySound(walkSoundId);
-				walkSoundTime = 0.4f;
+				walkSoundTime = Constant.ENEMY_WALK_SOUND_TIMEOUT;
 			}
 
 			if (walkFrameTime > 0f)
@@ -211,7 +211,7 @@ public class EnemyHandler : MonoBehaviour
 			{
 				meshRenderer.material.SetTextureOffset("_MainTex", walkFrame ? baseUv : baseUv + Constant.ENEMY_WALK_UV);
 				walkFrame = !walkFrame;
-				walkFrameTime = 0.2f;
+				walkFrameTime = Constant.ENEMY_WALK_FRAME_TIMEOUT;
 			}
 		}
 
@@ -234,15 +234,15 @@ public class EnemyHandler : MonoBehaviour
 	{
         PlaySound(hitSoundId);
         health -= amount;
-        hurtTime = 0.1f;
+        hurtTime = Constant.ENEMY_HURT_TIMEOUT;
         // Being hit also delays the enemy's next attack by 0.5 s. The chase itself is paused for
         // the 0.1 s hurt time.
-        attackTime = 0.5f;
+        attackTime = Constant.ENEMY_ATTACK_TIMEOUT;
         if (health <= 0)
         {
             // Only the two toughest types fire this extra impulse on death. It can fire more than
             // once if the enemy is hit again after dying.
-            if (type == -15 || type == -16)
+            if (type == Constant.TILE_SNAKE || type == Constant.TILE_DEMON)
             {
                 gameHandler.Impulse(1);
             }
@@ -255,7 +255,7 @@ public class EnemyHandler : MonoBehaviour
     {
         // A sound id of -1 means the type has no sound for that event, as with type -14's walk
         // sound.
-        if(index > -1)
+        if(index > Constant.INVALID)
         {
             sounder.PlayOneShot(prefabStore.sounds[index]);
         }
@@ -292,11 +292,11 @@ public class EnemyHandler : MonoBehaviour
     {
         switch (enemy)
         {
-            case -12: return new Vector2(0.000f, 0.000f);
-            case -13: return new Vector2(0.000f, 0.125f);
-            case -14: return new Vector2(0.000f, 0.250f);
-            case -15: return new Vector2(0.000f, 0.375f);
-            case -16: return new Vector2(0.000f, 0.500f);
+            case Constant.TILE_BAT: return new Vector2(0.000f, 0.000f);
+            case Constant.TILE_OGRE: return new Vector2(0.000f, 0.125f);
+            case Constant.TILE_GHOSTIE: return new Vector2(0.000f, 0.250f);
+            case Constant.TILE_SNAKE: return new Vector2(0.000f, 0.375f);
+            case Constant.TILE_DEMON: return new Vector2(0.000f, 0.500f);
         }
         Debug.LogWarning("Should not be trying to get enemy UV coordinates for index: " + enemy);
         return Vector2.zero;
@@ -306,11 +306,11 @@ public class EnemyHandler : MonoBehaviour
     {
         switch (enemy)
         {
-            case -12: return 2;
-            case -13: return 10;
-            case -14: return 10;
-            case -15: return 50;
-            case -16: return 100;
+            case Constant.TILE_BAT: return 2;
+            case Constant.TILE_OGRE: return 10;
+            case Constant.TILE_GHOSTIE: return 10;
+            case Constant.TILE_SNAKE: return 50;
+            case Constant.TILE_DEMON: return 100;
         }
         Debug.LogWarning("Should not be trying to get enemy health for index: " + enemy);
         return -1;
@@ -320,11 +320,11 @@ public class EnemyHandler : MonoBehaviour
     {
         switch (enemy)
         {
-            case -12: return 10;
-            case -13: return 11;
-            case -14: return 12;
-            case -15: return 12;
-            case -16: return 13;
+            case Constant.TILE_BAT: return 10;
+            case Constant.TILE_OGRE: return 11;
+            case Constant.TILE_GHOSTIE: return 12;
+            case Constant.TILE_SNAKE: return 12;
+            case Constant.TILE_DEMON: return 13;
         }
         Debug.LogWarning("Should not be trying to get enemy damage for index: " + enemy);
         return -1;
@@ -334,11 +334,11 @@ public class EnemyHandler : MonoBehaviour
     {
         switch (enemy)
         {
-            case -12: return 8f;
-            case -13: return 8f;
-            case -14: return 4f;
-            case -15: return 16f;
-            case -16: return 8f;
+            case Constant.TILE_BAT: return 8f;
+            case Constant.TILE_OGRE: return 8f;
+            case Constant.TILE_GHOSTIE: return 4f;
+            case Constant.TILE_SNAKE: return 16f;
+            case Constant.TILE_DEMON: return 8f;
         }
         Debug.LogWarning("Should not be trying to get enemy run speed for index: " + enemy);
         return -1f;
