@@ -11,127 +11,127 @@ public class TileUtil
 		int result;
 		switch (colour)
 		{
-		case 0xFF000080u:
+		case 4278190208u:
 			result = Constant.TILE_STATUE;
 			break;
-		case 0xFF0000FFu:
+		case 4278190335u:
 			result = Constant.TILE_OPEN_DOOR;
 			break;
-		case 0xFF004040u:
+		case 4278206528u:
 			result = Constant.TILE_PREVIOUS_LEVEL;
 			break;
-		case 0xFF004080u:
+		case 4278206592u:
 			result = Constant.TILE_DEMON;
 			break;
-		case 0xFF008000u:
+		case 4278222848u:
 			result = Constant.TILE_SLIME_WALL;
 			break;
-		case 0xFF008080u:
+		case 4278222976u:
 			result = Constant.TILE_GHOSTIE;
 			break;
-		case 0xFF0080FFu:
+		case 4278223103u:
 			result = Constant.TILE_NEXT_LEVEL;
 			break;
-		case 0xFF00FF00u:
+		case 4278255360u:
 			result = Constant.TILE_RINA_MESSAGE_WALL;
 			break;
-		case 0xFF00FF80u:
+		case 4278255488u:
 			result = Constant.TILE_POTION;
 			break;
-		case 0xFF00FFFFu:
+		case 4278255615u:
 			result = Constant.TILE_END_MESSAGE_WALL;
 			break;
-		case 0xFF010101u:
+		case 4278255873u:
 			result = Constant.TILE_OUTSIDE_MAP;
 			break;
-		case 0xFF404040u:
+		case 4282400832u:
 			result = Constant.TILE_TORCH_WALL;
 			break;
-		case 0xFF404080u:
+		case 4282400896u:
 			result = Constant.TILE_RINA;
 			break;
-		case 0xFF408040u:
+		case 4282417216u:
 			result = Constant.TILE_STATUE_WALL;
 			break;
-		case 0xFF40FFFFu:
+		case 4282449919u:
 			result = Constant.TILE_DOPEFISH_WALL;
 			break;
-		case 0xFF800000u:
+		case 4286578688u:
 			result = Constant.TILE_WOODEN_DOOR;
 			break;
-		case 0xFF800080u:
+		case 4286578816u:
 			result = Constant.TILE_OGRE;
 			break;
-		case 0xFF804000u:
+		case 4286595072u:
 			result = Constant.TILE_SWITCH_2_UP;
 			break;
-		case 0xFF804040u:
+		case 4286595136u:
 			result = Constant.TILE_WATER_WALL;
 			break;
-		case 0xFF804080u:
+		case 4286595200u:
 			result = Constant.TILE_PAINT_CAN;
 			break;
-		case 0xFF8040FFu:
+		case 4286595327u:
 			result = Constant.TILE_METAL_DOOR_2;
 			break;
-		case 0xFF808000u:
+		case 4286611456u:
 			result = Constant.TILE_SWITCH_1_UP;
 			break;
-		case 0xFF808080u:
+		case 4286611584u:
 			result = Constant.TILE_BAT;
 			break;
-		case 0xFF8080C0u:
+		case 4286611648u:
 			result = Constant.TILE_PICTURE3;
 			break;
-		case 0xFF8080FFu:
+		case 4286611711u:
 			result = Constant.TILE_METAL_DOOR_1;
 			break;
-		case 0xFF80C080u:
+		case 4286627968u:
 			result = Constant.TILE_PICTURE2;
 			break;
-		case 0xFF80C0C0u:
+		case 4286628032u:
 			result = Constant.TILE_PILLAR;
 			break;
-		case 0xFF80FF80u:
+		case 4286644096u:
 			result = Constant.TILE_SLIME;
 			break;
-		case 0xFF80FFFFu:
+		case 4286644223u:
 			result = Constant.TILE_WARNING_WALL;
 			break;
-		case 0xFFC08080u:
+		case 4290805888u:
 			result = Constant.TILE_PICTURE1;
 			break;
-		case 0xFFC0C080u:
+		case 4290822272u:
 			result = Constant.TILE_CAULDRON;
 			break;
-		case 0xFFC0C0C0u:
+		case 4290822336u:
 			result = Constant.TILE_BLOOD_WALL;
 			break;
-		case 0xFFFF0000u:
+		case 4294901760u:
 			result = Constant.TILE_KING_MESSAGE_WALL;
 			break;
-		case 0xFFFF0080u:
+		case 4294901888u:
 			result = Constant.TILE_SECRET_WALL;
 			break;
-		case 0xFFFF00FFu:
+		case 4294902015u:
 			result = Constant.TILE_MYSTIC_WALL;
 			break;
-		case 0xFFFF4080u:
+		case 4294918272u:
 			result = Constant.TILE_WAND;
 			break;
-		case 0xFFFF8040u:
+		case 4294934592u:
 			result = Constant.TILE_WINDOW_WALL;
 			break;
-		case 0xFFFF8080u:
+		case 4294934656u:
 			result = Constant.TILE_SNAKE;
 			break;
-		case 0xFFFFFF00u:
+		case 4294967040u:
 			result = Constant.TILE_SPAWN;
 			break;
-		case 0xFFFFFF80u:
+		case 4294967168u:
 			result = Constant.TILE_KEY;
 			break;
-		case 0xFFFFFFFFu:
+		case 4294967295u:
 			result = Constant.TILE_STONE_WALL;
 			break;
 		default:
