@@ -72,7 +72,7 @@ public class WorldHandler : MonoBehaviour
 
 	private void Update()
 	{
-		if(GameState.gameState == 4 && GameState.runGame)
+		if(GameState.gameState == Constant.STATE_GAME && GameState.runGame)
 		{
 			HandleTimers();
 		}
@@ -89,9 +89,9 @@ public class WorldHandler : MonoBehaviour
 			// Once a second, a 1 in 25 chance of playing the eerie sound.
 			if(UnityEngine.Random.Range(0, 25) == 0)
 			{
-				PlaySound(10);
+				PlaySound(Constant.SND_EERIE);
 			}
-			eerieTime = 1.0f;
+			eerieTime = Constant.EERIE_TIMEOUT;
 		}
 		// Checks one enemy every 0.25 seconds instead of all at once, to spread the cost over
 		// frames.
@@ -127,7 +127,7 @@ public class WorldHandler : MonoBehaviour
 			{
 				testEnemyIndex = 0;
 			}
-			enemyCleanupTime = 0.25f;
+			enemyCleanupTime = Constant.ENEMY_CLEANUP_TIMEOUT;
 		}
 	}
 
@@ -135,12 +135,12 @@ public class WorldHandler : MonoBehaviour
 	{
 		Transform a = enemyA.transform;
 		Transform b = enemyB.transform;
-		return a.position.x > b.position.x - 1.5f &&
-			a.position.x < b.position.x + 1.5f &&
-			a.position.y > b.position.y - 1.5f &&
-			a.position.y < b.position.y + 1.5f &&
-			a.position.z > b.position.z - 1.5f &&
-			a.position.z < b.position.z + 1.5f;
+		return a.position.x > b.position.x - Constant.MIN_ENEMY_DISTANCE &&
+			a.position.x < b.position.x + Constant.MIN_ENEMY_DISTANCE &&
+			a.position.y > b.position.y - Constant.MIN_ENEMY_DISTANCE &&
+			a.position.y < b.position.y + Constant.MIN_ENEMY_DISTANCE &&
+			a.position.z > b.position.z - Constant.MIN_ENEMY_DISTANCE &&
+			a.position.z < b.position.z + Constant.MIN_ENEMY_DISTANCE;
 	}
 
 	public void PlaySound(int index)
@@ -178,12 +178,12 @@ public class WorldHandler : MonoBehaviour
 				// Builds an opaque ARGB value, e.g. r 255, g 0, b 0 gives 0xFFFF0000. If several
 				// pixels mark spawn or entrance, the last one scanned wins.
 				tiles[x, z] = TileUtil.GetTileFromColour(0xFF000000u | (uint) pixel.r << 16 | (uint) pixel.g << 8 | (uint) pixel.b);
-				if(tiles[x, z] == -11)
+				if(tiles[x, z] == Constant.TILE_SPAWN)
 				{
 					spawnX = x;
 					spawnZ = z;
 				}
-				if(tiles[x, z] == 15)
+				if(tiles[x, z] == Constant.TILE_PREVIOUS_LEVEL)
 				{
 					entranceX = x;
 					entranceZ = z;
@@ -199,34 +199,34 @@ public class WorldHandler : MonoBehaviour
 				{
 					switch(tile)
 					{
-						case 3:
-						case 4:
-						case 5:
-						case 6:
-						case 7:
-						case 8:
-						case 9:
-						case 14:
-						case 15:
-						case 21:
-						case 23:
+						case Constant.TILE_WOODEN_DOOR:
+						case Constant.TILE_METAL_DOOR_1:
+						case Constant.TILE_SWITCH_1_UP:
+						case Constant.TILE_SWITCH_1_DOWN:
+						case Constant.TILE_METAL_DOOR_2:
+						case Constant.TILE_SWITCH_2_UP:
+						case Constant.TILE_SWITCH_2_DOWN:
+						case Constant.TILE_NEXT_LEVEL:
+						case Constant.TILE_PREVIOUS_LEVEL:
+						case Constant.TILE_STATUE_WALL:
+						case Constant.TILE_DOPEFISH_WALL:
 						{
 							AddDynamicWall(x, z, tile);
 							break;
 						}
-						case 10:
+						case Constant.TILE_OPEN_DOOR:
 						{
-							GameObject obj = Instantiate(prefabStore.prefabs[6], transform);
+							GameObject obj = Instantiate(prefabStore.prefabs[Constant.GO_ENTRANCE], transform);
 							// Tile x,z has its centre at x*10+5, z*10+5; tiles are 10 units wide
 							// and 10 high.
-							obj.transform.position = new Vector3(x * 10.0f + 5.0f, 5.0f, z * 10.0f + 5.0f);
+							obj.transform.position = new Vector3(x * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE, Constant.HALF_TILE_SIZE, z * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE);
 							mapEntities[x, z] = obj;
 							break;
 						}
-						case 11:
+						case Constant.TILE_WINDOW_WALL:
 						{
-							GameObject obj = Instantiate(prefabStore.prefabs[4], transform);
-							obj.transform.position = new Vector3(x * 10.0f + 5.0f, 5.0f, z * 10.0f + 5.0f);
+							GameObject obj = Instantiate(prefabStore.prefabs[Constant.GO_WINDOW], transform);
+							obj.transform.position = new Vector3(x * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE, Constant.HALF_TILE_SIZE, z * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE);
 							mapEntities[x, z] = obj;
 							break;
 						}
@@ -237,23 +237,23 @@ public class WorldHandler : MonoBehaviour
 						}
 					}
 				}
-				else if(tile < 0 && tile > -18)
+				else if(tile < 0 && tile > Constant.TILE_OUTSIDE_MAP)
 				{
-					if(tile > -11)
+					if(tile > Constant.TILE_SPAWN)
 					{
-						GameObject obj = Instantiate(prefabStore.prefabs[2], transform);
-						obj.transform.position = new Vector3(x * 10.0f + 5.0f, 5.0f, z * 10.0f + 5.0f);
+						GameObject obj = Instantiate(prefabStore.prefabs[Constant.GO_OBJECT], transform);
+						obj.transform.position = new Vector3(x * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE, Constant.HALF_TILE_SIZE, z * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE);
 						Vector2 uv = TileUtil.GetTileUv(tile);
 						obj.GetComponentInChildren<MeshRenderer>().material.SetTextureOffset("_MainTex", uv);
 						// These prop types keep their box collider; every other prop can be walked
 						// through.
 						switch(tile)
 						{
-							case -10:
-							case -8:
-							case -7:
-							case -5:
-							case -4:
+							case Constant.TILE_PILLAR:
+							case Constant.TILE_RINA:
+							case Constant.TILE_SLIME:
+							case Constant.TILE_CAULDRON:
+							case Constant.TILE_STATUE:
 							{
 								break;
 							}
@@ -265,11 +265,11 @@ public class WorldHandler : MonoBehaviour
 						}
 						mapEntities[x, z] = obj;
 					}
-					else if(tile <= -12)
+					else if(tile <= Constant.TILE_BAT)
 					{
 						// From -12 to -17 are enemies; each one gets the next index in load order.
-						GameObject obj = Instantiate(prefabStore.prefabs[3], transform);
-						obj.transform.position = new Vector3(x * 10.0f + 5.0f, 5.0f, z * 10.0f + 5.0f);
+						GameObject obj = Instantiate(prefabStore.prefabs[Constant.GO_ENEMY], transform);
+						obj.transform.position = new Vector3(x * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE, Constant.HALF_TILE_SIZE, z * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE);
 						EnemyHandler enemy = obj.GetComponent<EnemyHandler>();
 						enemy.Initialise(tile, prefabStore, gameHandler, playerHandler, enemyIndex);
 						enemies.Add(enemy);
@@ -284,7 +284,7 @@ public class WorldHandler : MonoBehaviour
 		BuildMesh();
 		ceiling.SetActive(true);
 		// Every fifth map after map 0 uses the carpet floor.
-		if(mapNumber > 0 && mapNumber % 5 == 0)
+		if(mapNumber > 0 && mapNumber % Constant.CARPET_MOD == 0)
 		{
 			floorCarpet.SetActive(true);
 		}
@@ -314,7 +314,7 @@ public class WorldHandler : MonoBehaviour
 				rotation = 0;
 			}
 		}
-		spawnPoint.position = new Vector3(spawnX * 10.0f + 5.0f, 3.05f, spawnZ * 10.0f + 5.0f);
+		spawnPoint.position = new Vector3(spawnX * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE, Constant.PLAYER_STAND_HEIGHT, spawnZ * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE);
 		spawnPoint.localEulerAngles = new Vector3(0, rotation, 0);
 		playerHandler.Spawn();
 	}
@@ -376,8 +376,8 @@ public class WorldHandler : MonoBehaviour
 		newWallTriangles.Add(wallFaceCount * 4);
 		newWallTriangles.Add(wallFaceCount * 4 + 2);
 		newWallTriangles.Add(wallFaceCount * 4 + 3);
-		int u = tile % 8;
-		int v = tile / 8;
+		int u = tile % Constant.TILES_ACROSS_SHEET;
+		int v = tile / Constant.TILES_ACROSS_SHEET;
 		newWallUvs.Add(new Vector2(u + 1, v));
 		newWallUvs.Add(new Vector2(u, v));
 		newWallUvs.Add(new Vector2(u, v + 1));
@@ -387,8 +387,8 @@ public class WorldHandler : MonoBehaviour
 
 	public void AddDynamicWall(int x, int z, int type)
 	{
-		GameObject wall = Instantiate(prefabStore.prefabs[1], transform);
-		wall.transform.position = new Vector3(x * 10.0f + 5.0f, 5.0f, z * 10.0f + 5.0f);
+		GameObject wall = Instantiate(prefabStore.prefabs[Constant.GO_WALL], transform);
+		wall.transform.position = new Vector3(x * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE, Constant.HALF_TILE_SIZE, z * Constant.TILE_SIZE + Constant.HALF_TILE_SIZE);
 		Vector2 uv = TileUtil.GetTileUv(type);
 		wall.GetComponent<MeshRenderer>().material.SetTextureOffset("_MainTex", uv);
 		mapEntities[x, z] = wall;
@@ -488,13 +488,13 @@ public class WorldHandler : MonoBehaviour
 	/// </summary>
 	public void PunchStatue(int x, int z)
 	{
-		tiles[x, z] = -17;
+		tiles[x, z] = Constant.TILE_PUNCHED_STATUE;
 		bool statuesPresent = false;
 		for(int i = 0; i < 64; i++)
 		{
 			for(int k = 0; k < 64; k++)
 			{
-				if(tiles[i, k] == -4)
+				if(tiles[i, k] == Constant.TILE_STATUE)
 				{
 					statuesPresent = true;
 				}
@@ -502,7 +502,7 @@ public class WorldHandler : MonoBehaviour
 		}
 		if(!statuesPresent)
 		{
-			RemoveTile(21);
+			RemoveTile(Constant.TILE_STATUE_WALL);
 		}
 	}
 
@@ -581,7 +581,7 @@ public class WorldHandler : MonoBehaviour
 			RemoveTile(x, z);
 			// A removed switch was flipped: PlayerHandler.HitTile put the flipped switch, one type
 			// up, in its place.
-			if(tile == 5 || tile == 8)
+			if(tile == Constant.TILE_SWITCH_1_UP || tile == Constant.TILE_SWITCH_2_UP)
 			{
 				AddDynamicWall(x, z, tile + 1);
 			}
