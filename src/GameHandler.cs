@@ -107,7 +107,7 @@ public class GameHandler : MonoBehaviour
         GameState.canMove = false;
         GameState.cameraLocked = true;
         GameState.showCrosshair = true;
-        GameState.health = 100;
+        GameState.health = Constant.MAX_HEALTH;
         GameState.keys = 0;
         GameState.potions = 0;
         GameState.hasWand = false;
@@ -132,7 +132,7 @@ public class GameHandler : MonoBehaviour
             Destroy(GameObject.Find("LoadingScreen"));
             loaded = true;
         }
-        versionReadout.text = "v2.00";
+        versionReadout.text = Constant.VERSION;
         creditReadout.text = "Galnomex Zalreria © 2023";
         GameState.gameState = newState;
         switch (GameState.gameState)
@@ -183,7 +183,7 @@ public class GameHandler : MonoBehaviour
                 break;
             case Constant.STATE_NEW: // New game
                 // The timer is reset before the map loads, so level 1 starts from zero seconds.
-                GiveCommand("resettimer;map 1");
+                GiveCommand(Constant.NEW_GAME_COMMAND);
                 SetGameState(Constant.STATE_PAUSED);
                 dpad.SetActive(false);
                 transition.SetActive(true);
@@ -194,12 +194,12 @@ public class GameHandler : MonoBehaviour
                 GameState.hasStarted = GameState.canMove = GameState.runGame = false;
                 // Map 0 is the title map. Loading it here returns the menu background, and "mouse"
                 // flips mouse look.
-                GiveCommand("map 0;mouse");
+                GiveCommand(Constant.START_COMMAND);
                 dpad.SetActive(false);
                 transition.SetActive(true);
                 System.DateTime timeNow = System.DateTime.Now;
                 // On 1 April of the device's local date, the outro uses the joke text keys.
-                var isAprilFoolsDayModeActive = timeNow.Month == 4 && timeNow.Day == 1;
+                var isAprilFoolsDayModeActive = timeNow.Month == Constant.APRIL && timeNow.Day == Constant.FOOLS_DAY;
                 transitionHandler.StartTransition(
                     GameState.language.GetText(isAprilFoolsDayModeActive ? "outroTitleJoke" : "outroTitle"),
                     GameState.language.GetText(isAprilFoolsDayModeActive ? "outroTopJoke" : "outroTop"),
@@ -260,7 +260,7 @@ public class GameHandler : MonoBehaviour
         switch (GameState.gameState)
         {
             case Constant.STATE_LOAD:
-                GiveCommand("map 0;mouse");
+                GiveCommand(Constant.START_COMMAND);
                 // STATE_LOAD lasts one frame. It loads the title map and moves straight to the
                 // menu.
                 SetGameState(Constant.STATE_MENU);
@@ -332,7 +332,7 @@ public class GameHandler : MonoBehaviour
             }
             // The key lock is released only when the vertical input returns to near zero, so one
             // press or scroll moves the selection by a single item.
-            if (inputMoveY > -0.05f && inputMoveY < 0.05f)
+            if (inputMoveY > -Constant.MIN_MOVEMENT && inputMoveY < Constant.MIN_MOVEMENT)
             {
                 GameState.keyLock = false;
             }
@@ -380,12 +380,12 @@ public class GameHandler : MonoBehaviour
     {
         if (!GameState.keyLock)
         {
-            if (inputMoveY > 0.05f)
+            if (inputMoveY > Constant.MIN_MOVEMENT)
             {
                 // Five main menu items, 0 to 4. Moving past either end wraps to the other.
-                if (menuChoice <= 0)
+                if (menuChoice <= Constant.MENU_NEW_GAME)
                 {
-                    menuChoice = 4;
+                    menuChoice = Constant.MENU_QUIT;
                 }
                 else
                 {
@@ -393,11 +393,11 @@ public class GameHandler : MonoBehaviour
                 }
                 GameState.keyLock = true;
             }
-            else if (inputMoveY < -0.05f)
+            else if (inputMoveY < -Constant.MIN_MOVEMENT)
             {
-                if (menuChoice >= 4)
+                if (menuChoice >= Constant.MENU_QUIT)
                 {
-                    menuChoice = 0;
+                    menuChoice = Constant.MENU_NEW_GAME;
                 }
                 else
                 {
@@ -442,7 +442,7 @@ public class GameHandler : MonoBehaviour
     {
         switch (choice)
         {
-            case 0: // THE ADVENTURE BEGINS
+            case Constant.MENU_NEW_GAME: // THE ADVENTURE BEGINS
                 // The state is set directly rather than through SetGameState. The menu stays
                 // visible until the transition hands control back with STATE_NEW.
                 GameState.gameState = Constant.STATE_NEW;
@@ -452,16 +452,16 @@ public class GameHandler : MonoBehaviour
                 // drift stops.
                 GameState.hasStarted = true;
                 break;
-            case 1: // LOAD
+            case Constant.MENU_LOAD_GAME: // LOAD
                 GiveCommand("load");
                 break;
-            case 2: // OPTIONS
+            case Constant.MENU_OPTIONS: // OPTIONS
                 SetMenuState(Constant.MENU_STATE_OPTIONS);
                 break;
-            case 3: // HELP
+            case Constant.MENU_HELP: // HELP
                 SetMenuState(Constant.MENU_STATE_HELP);
                 break;
-            case 4: // QUIT
+            case Constant.MENU_QUIT: // QUIT
                 SetGameState(Constant.STATE_QUIT);
                 break;
         }
@@ -505,19 +505,19 @@ public class GameHandler : MonoBehaviour
     {
         // At 20 units per second the camera covers the 480-unit loop in 24 seconds, then jumps
         // back to 0.
-        menuCameraZ += 20.0f * Time.deltaTime;
-        if (menuCameraZ > 480)
+        menuCameraZ += Constant.MENU_FLY_SPEED * Time.deltaTime;
+        if (menuCameraZ > Constant.MENU_FLY_EXTENT_TO)
         {
-            menuCameraZ = 0;
+            menuCameraZ = Constant.MENU_FLY_EXTENT_FROM;
         }
         // 25 degrees per second gives a sway period of 14.4 seconds. The angle swings between -15
         // and +15 degrees.
-        menuAngleCycler += 25.0f * Time.deltaTime;
+        menuAngleCycler += Constant.MENU_ANGLE_SPEED * Time.deltaTime;
         if (menuAngleCycler > 360)
         {
             menuAngleCycler -= 360;
         }
-        menuAngle = 15.0f * Mathf.Sin(menuAngleCycler * Mathf.Deg2Rad);
+        menuAngle = Constant.MENU_ANGLE_EXTENT * Mathf.Sin(menuAngleCycler * Mathf.Deg2Rad);
         playerHandler.transform.position = new Vector3(playerHandler.transform.position.x, playerHandler.transform.position.y, menuCameraZ);
         playerHandler.SetAngles(new Vector3(0, menuAngle, 0));
     }
@@ -657,7 +657,7 @@ public class GameHandler : MonoBehaviour
                         return true;
                     case "kill":
                         // 250 is more than the full health of 100.
-                        playerHandler.Hurt(250);
+                        playerHandler.Hurt(Constant.KILL_HEALTH);
                         consoleHandler.Say(GameState.playerName + " " + GameState.language.GetText("suicide"));
                         return true;
                     case "noclip":
@@ -978,7 +978,7 @@ public class GameHandler : MonoBehaviour
                 consoleHandler.Say(GameState.playerName + " " + GameState.language.GetText("getEverything"));
                 // Impulse 9 sets fixed totals rather than adding to the current counts.
                 GameState.keys = 99;
-                GameState.potions = 40;
+                GameState.potions = Constant.MAX_POTIONS;
                 GameState.hasWand = true;
                 playerHandler.GiveItem();
                 break;
@@ -1014,10 +1014,10 @@ public class GameHandler : MonoBehaviour
     private void SaveGame()
     {
         // General State
-        PlayerPrefs.SetString("version", "v2.00");
+        PlayerPrefs.SetString("version", Constant.VERSION);
         PlayerPrefs.SetInt("seconds", GameState.seconds);
         // The saved level is at least 1, so a load never lands on the title map 0.
-        PlayerPrefs.SetInt("levelNumber", (GameState.levelNumber >= 1) ? (GameState.levelNumber) : 1);
+        PlayerPrefs.SetInt("levelNumber", (GameState.levelNumber >= Constant.FIRST_LEVEL) ? (GameState.levelNumber) : Constant.FIRST_LEVEL);
         // Location
         PlayerPrefs.SetFloat("playerPositionX", playerHandler.transform.position.x);
         PlayerPrefs.SetFloat("playerPositionY", playerHandler.transform.position.y);
@@ -1041,16 +1041,16 @@ public class GameHandler : MonoBehaviour
     {
         GameState.hasStarted = true;
         // Version
-        string version = PlayerPrefs.GetString("version", "v2.00");
+        string version = PlayerPrefs.GetString("version", Constant.VERSION);
         // A mismatched version only produces a warning. Loading continues with whatever keys
         // exist.
-        if (!version.Equals("v2.00"))
+        if (!version.Equals(Constant.VERSION))
         {
-            consoleHandler.Say(GameState.language.GetText("versionMismatch") + ": " + version + " vs v2.00");
+            consoleHandler.Say(GameState.language.GetText("versionMismatch") + ": " + version + " vs " + Constant.VERSION);
         }
         // General State
         GameState.seconds = PlayerPrefs.GetInt("seconds", 0);
-        GameState.levelNumber = PlayerPrefs.GetInt("levelNumber", 1);
+        GameState.levelNumber = PlayerPrefs.GetInt("levelNumber", Constant.FIRST_LEVEL);
         // The map is rebuilt before position, angles, enemies and tiles are applied, so that this
         // state lands on the fresh map rather than being replaced by it.
         GiveCommand("map " + GameState.levelNumber);
@@ -1072,7 +1072,7 @@ public class GameHandler : MonoBehaviour
             playerHandler.SetAngles(new Vector3(playerAngleX, playerAngleY, 0));
         }
         // Playing
-        GameState.health = PlayerPrefs.GetInt("health", 100);
+        GameState.health = PlayerPrefs.GetInt("health", Constant.MAX_HEALTH);
         GameState.keys = PlayerPrefs.GetInt("keys", 0);
         GameState.potions = PlayerPrefs.GetInt("potions", 0);
         GameState.hasWand = (PlayerPrefs.GetInt("hasWand", 0) == 1) ? true : false;
@@ -1102,24 +1102,24 @@ public class GameHandler : MonoBehaviour
             case "soundVolume":
                 // Volumes are kept in 0..100 and turned into 0..1 for the audio sources.
                 GameState.soundVolume += increment;
-                if (GameState.soundVolume < 0)
+                if (GameState.soundVolume < Constant.MIN_VOLUME)
                 {
-                    GameState.soundVolume = 0;
+                    GameState.soundVolume = Constant.MIN_VOLUME;
                 }
-                if (GameState.soundVolume > 100)
+                if (GameState.soundVolume > Constant.MAX_VOLUME)
                 {
-                    GameState.soundVolume = 100;
+                    GameState.soundVolume = Constant.MAX_VOLUME;
                 }
                 break;
             case "musicVolume":
                 GameState.musicVolume += increment;
-                if (GameState.musicVolume < 0)
+                if (GameState.musicVolume < Constant.MIN_VOLUME)
                 {
-                    GameState.musicVolume = 0;
+                    GameState.musicVolume = Constant.MIN_VOLUME;
                 }
-                if (GameState.musicVolume > 100)
+                if (GameState.musicVolume > Constant.MAX_VOLUME)
                 {
-                    GameState.musicVolume = 100;
+                    GameState.musicVolume = Constant.MAX_VOLUME;
                 }
                 break;
             case "showCrosshair":
@@ -1139,24 +1139,24 @@ public class GameHandler : MonoBehaviour
                 // Mouse sensitivity is kept in 1..25. dpadTurnSpeed below is kept in 10..500 and
                 // dpadSize in 0..2, matching the three pad sizes.
                 GameState.mouseSensitivity += increment;
-                if (GameState.mouseSensitivity < 1)
+                if (GameState.mouseSensitivity < Constant.MIN_MOUSE_SENSITIVITY)
                 {
-                    GameState.mouseSensitivity = 1;
+                    GameState.mouseSensitivity = Constant.MIN_MOUSE_SENSITIVITY;
                 }
-                if (GameState.mouseSensitivity > 25)
+                if (GameState.mouseSensitivity > Constant.MAX_MOUSE_SENSITIVITY)
                 {
-                    GameState.mouseSensitivity = 25;
+                    GameState.mouseSensitivity = Constant.MAX_MOUSE_SENSITIVITY;
                 }
                 break;
             case "dpadTurnSpeed":
                 GameState.dpadTurnSpeed += increment;
-                if (GameState.dpadTurnSpeed < 10)
+                if (GameState.dpadTurnSpeed < Constant.MIN_DPAD_TURN_SPEED)
                 {
-                    GameState.dpadTurnSpeed = 10;
+                    GameState.dpadTurnSpeed = Constant.MIN_DPAD_TURN_SPEED;
                 }
-                if (GameState.dpadTurnSpeed > 500)
+                if (GameState.dpadTurnSpeed > Constant.MAX_DPAD_TURN_SPEED)
                 {
-                    GameState.dpadTurnSpeed = 500;
+                    GameState.dpadTurnSpeed = Constant.MAX_DPAD_TURN_SPEED;
                 }
                 break;
             case "dpadStatic":
@@ -1167,24 +1167,24 @@ public class GameHandler : MonoBehaviour
                 break;
             case "dpadSize":
                 GameState.dpadSize += increment;
-                if (GameState.dpadSize < 0)
+                if (GameState.dpadSize < Constant.DPAD_SIZE_SMALL)
                 {
-                    GameState.dpadSize = 0;
+                    GameState.dpadSize = Constant.DPAD_SIZE_SMALL;
                 }
-                if (GameState.dpadSize > 2)
+                if (GameState.dpadSize > Constant.DPAD_SIZE_LARGE)
                 {
-                    GameState.dpadSize = 2;
+                    GameState.dpadSize = Constant.DPAD_SIZE_LARGE;
                 }
                 break;
             case "dpadOpacity":
                 GameState.dpadOpacity += increment;
-                if (GameState.dpadOpacity < 0)
+                if (GameState.dpadOpacity < Constant.MIN_DPAD_OPACITY)
                 {
-                    GameState.dpadOpacity = 0;
+                    GameState.dpadOpacity = Constant.MIN_DPAD_OPACITY;
                 }
-                if (GameState.dpadOpacity > 100)
+                if (GameState.dpadOpacity > Constant.MAX_DPAD_OPACITY)
                 {
-                    GameState.dpadOpacity = 100;
+                    GameState.dpadOpacity = Constant.MAX_DPAD_OPACITY;
                 }
                 break;
             default:
@@ -1226,11 +1226,11 @@ public class GameHandler : MonoBehaviour
         GameState.cullEnemies = (PlayerPrefs.GetInt("cullEnemies", (GameState.android) ? 1 : 0) == 1) ? true : false;
         GameState.showShadows = (PlayerPrefs.GetInt("showShadows", 1) == 1) ? true : false;
         GameState.simpleShaders = (PlayerPrefs.GetInt("simpleShaders", 0) == 1) ? true : false;
-        GameState.mouseSensitivity = PlayerPrefs.GetInt("mouseSpeed", 5);
-        GameState.dpadTurnSpeed = PlayerPrefs.GetInt("dpadTurnSpeed", 100);
+        GameState.mouseSensitivity = PlayerPrefs.GetInt("mouseSpeed", Constant.DEFAULT_MOUSE_SENSITIVITY);
+        GameState.dpadTurnSpeed = PlayerPrefs.GetInt("dpadTurnSpeed", Constant.DEFAULT_DPAD_TURN_SPEED);
         GameState.dpadStatic = (PlayerPrefs.GetInt("dpadStatic", 0) == 1) ? true : false;
         GameState.dpadSide = (PlayerPrefs.GetInt("dpadSide", 1) == 1) ? true : false;
-        GameState.dpadSize = PlayerPrefs.GetInt("dpadSize", 1);
+        GameState.dpadSize = PlayerPrefs.GetInt("dpadSize", Constant.DEFAULT_DPAD_SIZE);
         GameState.dpadOpacity = PlayerPrefs.GetInt("dpadOpacity", 30);
         TickleOptions();
     }
@@ -1279,22 +1279,22 @@ public class GameHandler : MonoBehaviour
         // so all three settings are covered.
         switch (GameState.dpadSize)
         {
-            case 0: // Small
+            case Constant.DPAD_SIZE_SMALL: // Small
                 dpad.transform.localScale = Constant.DPAD_DIMENSIONS_SMALL;
                 dummyDpad.transform.localScale = Constant.DPAD_DIMENSIONS_SMALL;
                 // The three distances are 25, 37.5 and 50 squared (625, 1406.25, 2500), one for
                 // each pad size. Keep them in step with the DPAD_DIMENSIONS scales.
-                GameState.dpadDistance = 625f;
+                GameState.dpadDistance = Constant.SQUARED_SMALL_DPAD_DISTANCE;
                 break;
-            case 1: // Medium
+            case Constant.DPAD_SIZE_MEDIUM: // Medium
                 dpad.transform.localScale = Constant.DPAD_DIMENSIONS_MEDIUM;
                 dummyDpad.transform.localScale = Constant.DPAD_DIMENSIONS_MEDIUM;
-                GameState.dpadDistance = 1406.25f;
+                GameState.dpadDistance = Constant.SQUARED_MEDIUM_DPAD_DISTANCE;
                 break;
             default: // Large
                 dpad.transform.localScale = Constant.DPAD_DIMENSIONS_LARGE;
                 dummyDpad.transform.localScale = Constant.DPAD_DIMENSIONS_LARGE;
-                GameState.dpadDistance = 2500f;
+                GameState.dpadDistance = Constant.SQUARED_LARGE_DPAD_DISTANCE;
                 break;
         }
         // Opacity is stored as a percentage. The default 30 gives alpha 0.3.
