@@ -156,11 +156,11 @@ public class PlayerHandler : MonoBehaviour
     pickupVignette.color = Constant.INVISIBLE_COLOUR;
     hurtVignette.color = Constant.INVISIBLE_COLOUR;
 
-    projectiles = new Transform[8];
-    projectileHandlers = new ProjectileHandler[8];
+    projectiles = new Transform[Constant.MAX_PROJECTILES];
+    projectileHandlers = new ProjectileHandler[Constant.MAX_PROJECTILES];
 
-    for (int i=0; i<8; i++) {
-      GameObject projectile = Instantiate(prefabStore.prefabs[5], worldHandler.transform);
+    for (int i=0; i<Constant.MAX_PROJECTILES; i++) {
+      GameObject projectile = Instantiate(prefabStore.prefabs[Constant.GO_PROJECTILE], worldHandler.transform);
       projectile.transform.localPosition = Constant.OFF_SCREEN_3D;
       projectileHandlers[i] = projectile.GetComponent<ProjectileHandler>();
       projectileHandlers[i].SetActive(false);
@@ -498,17 +498,17 @@ public class PlayerHandler : MonoBehaviour
       // Negative tiles are pickups handled through Impulse and then removed. -2 stays on the floor
       // while 40 or more potions are held.
       switch(worldHandler.GetTile(tileX, tileZ)) {
-        case -1:
+        case Constant.TILE_KEY:
           gameHandler.Impulse(1);
           worldHandler.RemoveTile(tileX, tileZ);
           break;
-        case -2:
-          if(GameState.potions < 40) {
+        case Constant.TILE_POTION:
+          if(GameState.potions < Constant.MAX_POTIONS) {
             gameHandler.Impulse(2);
             worldHandler.RemoveTile(tileX, tileZ);
           }
           break;
-        case -3:
+        case Constant.TILE_WAND:
           gameHandler.Impulse(3);
           worldHandler.RemoveTile(tileX, tileZ);
           break;
@@ -519,13 +519,13 @@ public class PlayerHandler : MonoBehaviour
   void HandleItem() {
     if (GameState.health > 0) {
       switch (GameState.item) {
-        case 1:
+        case Constant.ITEM_KEY:
           item.gameObject.SetActive(GameState.keys > 0);
           break;
-        case 2:
+        case Constant.ITEM_POTION:
           item.gameObject.SetActive(GameState.potions > 0);
           break;
-        case 3:
+        case Constant.ITEM_WAND:
           item.gameObject.SetActive(GameState.hasWand);
           break;
         default:
@@ -543,65 +543,65 @@ public class PlayerHandler : MonoBehaviour
                 // Item textures sit in pairs: the index item * 2 is the idle frame and item * 2 +
                 // 1 is the use frame, restored once itemFrameTime runs out.
                 item.texture = itemImages[GameState.item * 2 + 1];
-                if (Physics.Raycast(transform.position, transform.forward, out hit, 7.5f)) {
+                if (Physics.Raycast(transform.position, transform.forward, out hit, Constant.FIST_DISTANCE)) {
                   EnemyHandler enemy = hit.collider.GetComponentInParent<EnemyHandler>();
                   if (enemy == null) {
                     // Hit objects map to tiles by dividing the local position by 10, the tile
                     // size. This assumes the collider belongs to a tile object under the world.
                     HitTile((int)(hit.transform.localPosition.x / 10f), (int)(hit.transform.localPosition.z / 10f));
                   } else if (enemy.IsAlive()) {
-                    enemy.Hurt(1);
-                    PlaySound(4);
+                    enemy.Hurt(Constant.FIST_DAMAGE);
+                    PlaySound(Constant.SND_PAUNCH);
                   } else {
-                    PlaySound(3); // Corpse
+                    PlaySound(Constant.SND_SWING); // Corpse
                   }
                 } else {
-                  PlaySound(3); // Nothing
+                  PlaySound(Constant.SND_SWING); // Nothing
                 }
-                itemFrameTime = 0.12f;
+                itemFrameTime = Constant.FIST_FRAME_TIMEOUT;
               }
               break;
-            case 1:
+            case Constant.ITEM_KEY:
               if (itemFrameTime <= 0) {
                 item.texture = itemImages[GameState.item * 2 + 1];
-                if (Physics.Raycast(transform.position, transform.forward, out hit, 7.5f)) {
+                if (Physics.Raycast(transform.position, transform.forward, out hit, Constant.FIST_DISTANCE)) {
                   HitTile((int)(hit.transform.localPosition.x / 10f), (int)(hit.transform.localPosition.z / 10f)); 
                 }
-                itemFrameTime = 0.12f;
+                itemFrameTime = Constant.KEY_FRAME_TIMEOUT;
               }
               break;
-            case 2:
+            case Constant.ITEM_POTION:
               // Potion
-              if (itemFrameTime <= 0 && GameState.potions > 0 && GameState.health < 100) {
+              if (itemFrameTime <= 0 && GameState.potions > 0 && GameState.health < Constant.MAX_HEALTH) {
                 item.texture = itemImages[GameState.item * 2 + 1];
-                IncreaseHealth(10);
+                IncreaseHealth(Constant.POTION_HEALTH);
                 gameHandler.Impulse(5);
-                PlaySound(9);
+                PlaySound(Constant.SND_POTION);
                 // Switches back to fists once the last potion is used. This relies on Impulse(5)
                 // having already lowered the count.
                 if (GameState.potions <= 0) {
-                  GameState.item = 0;
+                  GameState.item = Constant.ITEM_FIST;
                 }
-                itemFrameTime = 0.5f;
+                itemFrameTime = Constant.POTION_FRAME_TIMEOUT;
               }
               break;
-            case 3:
+            case Constant.ITEM_WAND:
               // Wand
               if (GameState.hasWand) {
                 if (itemFrameTime <= 0) {
                   ShootProjectile();
-                  itemFrameTime = 0.25f;
+                  itemFrameTime = Constant.WAND_FRAME_TIMEOUT;
                 }
                 // The wand also hits the tile in front on every attack press, even while the shot
                 // is cooling down.
-                if (Physics.Raycast(transform.position, transform.forward, out hit, 7.5f)) {
+                if (Physics.Raycast(transform.position, transform.forward, out hit, Constant.FIST_DISTANCE)) {
                   HitTile((int)(hit.transform.localPosition.x / 10f), (int)(hit.transform.localPosition.z / 10f));
                 }
                 item.texture = itemImages[GameState.item * 2 + 1];
               }
               break;
-            case 4:
-              if (Physics.Raycast(transform.position, transform.forward, out hit, 7.5f)) {
+            case Constant.ITEM_MAP:
+              if (Physics.Raycast(transform.position, transform.forward, out hit, Constant.FIST_DISTANCE)) {
                 HitTile((int)(hit.transform.localPosition.x / 10f), (int)(hit.transform.localPosition.z / 10f));
               }
               break;
@@ -616,15 +616,15 @@ public class PlayerHandler : MonoBehaviour
             GameState.item--;
           }
         } else if (inputScroll < 0) {
-          if (GameState.item < 4) {
+          if (GameState.item < Constant.ITEM_MAP) {
             GameState.item++;
           }
         }
 
         if (inputChangeItem) {
           GameState.item++;
-          if (GameState.item > 4) {
-            GameState.item = 0;
+          if (GameState.item > Constant.ITEM_MAP) {
+            GameState.item = Constant.ITEM_FIST;
           }
           if (itemLabelShown) {
             itemLabel.SetActive(false);
@@ -632,23 +632,23 @@ public class PlayerHandler : MonoBehaviour
         }
 
         if (Input.GetKeyDown(KeyCode.Alpha1)) {
-          GameState.item = 0;
+          GameState.item = Constant.ITEM_FIST;
         }
 
         if (Input.GetKeyDown(KeyCode.Alpha2)) {
-          GameState.item = 1;
+          GameState.item = Constant.ITEM_KEY;
         }
 
         if (Input.GetKeyDown(KeyCode.Alpha3)) {
-          GameState.item = 2;
+          GameState.item = Constant.ITEM_POTION;
         }
 
         if (Input.GetKeyDown(KeyCode.Alpha4)) {
-          GameState.item = 3;
+          GameState.item = Constant.ITEM_WAND;
         }
 
         if (Input.GetKeyDown(KeyCode.Alpha5)) {
-          GameState.item = 4;
+          GameState.item = Constant.ITEM_MAP;
         }
 
         if (originalItem != GameState.item) {
@@ -670,68 +670,68 @@ public class PlayerHandler : MonoBehaviour
   void HitTile(int x, int z) {
     int tile = worldHandler.GetTile(x, z);
     switch (tile) {
-      case 3:
+      case Constant.TILE_WOODEN_DOOR:
         // A lock tile opens only with the key selected and at least one key held. After RemoveTile
         // the map pixel is redrawn from whatever tile now sits there.
-        if (GameState.item == 1 && GameState.keys > 0) { // Key
+        if (GameState.item == Constant.ITEM_KEY && GameState.keys > 0) { // Key
           gameHandler.Impulse(4);
           worldHandler.RemoveTile(x, z);
           map.SetPixel(x, z, TileUtil.GetColourFromTile(worldHandler.GetTile(x, z)));
           mapUpdated = true;
-          PlaySound(6);
+          PlaySound(Constant.SND_DOOR);
           if (GameState.keys <= 0) {
-            GameState.item = 0;
+            GameState.item = Constant.ITEM_FIST;
             item.texture = itemImages[GameState.item * 2 + 1];
           }
         } else {
-          PlaySound(7);
+          PlaySound(Constant.SND_NONO);
           gameHandler.GiveCommandSilently("prompt " + GameState.language.GetText("noKeyPrompt"));
         }
         break;
-      case 5:
-        PlaySound(5);
+      case Constant.TILE_SWITCH_1_UP:
+        PlaySound(Constant.SND_CLICK);
         worldHandler.RemoveTile(x, z);
         // The hit tile is replaced by a dynamic wall of another type. Every tile of the paired
         // type is then cleared from both the map and the world.
-        worldHandler.AddDynamicWall(x, z, 6);
-        RemoveMapTiles(4);
-        worldHandler.RemoveTile(4);
+        worldHandler.AddDynamicWall(x, z, Constant.TILE_SWITCH_1_DOWN);
+        RemoveMapTiles(Constant.TILE_METAL_DOOR_1);
+        worldHandler.RemoveTile(Constant.TILE_METAL_DOOR_1);
         mapUpdated = true;
         break;
-      case 8:
-        PlaySound(5);
+      case Constant.TILE_SWITCH_2_UP:
+        PlaySound(Constant.SND_CLICK);
         worldHandler.RemoveTile(x, z);
-        worldHandler.AddDynamicWall(x, z, 9);
-        RemoveMapTiles(7);
-        worldHandler.RemoveTile(7);
+        worldHandler.AddDynamicWall(x, z, Constant.TILE_SWITCH_2_DOWN);
+        RemoveMapTiles(Constant.TILE_METAL_DOOR_2);
+        worldHandler.RemoveTile(Constant.TILE_METAL_DOOR_2);
         mapUpdated = true;
         break;
-      case 10:
-      case 15:
-        PlaySound(7);
+      case Constant.TILE_OPEN_DOOR:
+      case Constant.TILE_PREVIOUS_LEVEL:
+        PlaySound(Constant.SND_NONO);
         gameHandler.GiveCommandSilently("prompt " + GameState.language.GetText("previousLevelPrompt"));
         break;
-      case 14:
+      case Constant.TILE_NEXT_LEVEL:
         // The level number is raised before the map command so that both it and the save that
         // follows use the new level.
         GameState.levelNumber++;
         gameHandler.GiveCommand("map " + GameState.levelNumber);
         gameHandler.GiveCommand("save");
         break;
-      case -8:
+      case Constant.TILE_RINA:
         gameHandler.GiveCommandSilently("end");
         break;
-      case -4:
-      case -17:
-        PlaySound(7);
+      case Constant.TILE_STATUE:
+      case Constant.TILE_PUNCHED_STATUE:
+        PlaySound(Constant.SND_NONO);
         worldHandler.PunchStatue(x, z);
         break;
-      case 23:
-        PlaySound(7);
+      case Constant.TILE_DOPEFISH_WALL:
+        PlaySound(Constant.SND_NONO);
         gameHandler.GiveCommandSilently("prompt " + GameState.language.GetText("dopefishPrompt"));
         break;
       default:
-        PlaySound(7);
+        PlaySound(Constant.SND_NONO);
         break;
     }
   }
@@ -799,14 +799,14 @@ public class PlayerHandler : MonoBehaviour
     if (promptCheckTime > 0f) {
       promptCheckTime -= Time.deltaTime;
     } else {
-      if (Physics.Raycast(transform.position, transform.forward, out hit, 7.5f)) {
+      if (Physics.Raycast(transform.position, transform.forward, out hit, Constant.FIST_DISTANCE)) {
         int x = (int)(hit.transform.localPosition.x / 10f);
         int z = (int)(hit.transform.localPosition.z / 10f);
-        if (worldHandler.GetTile(x, z) == 14) {
+        if (worldHandler.GetTile(x, z) == Constant.TILE_NEXT_LEVEL) {
           gameHandler.GiveCommand("prompt " + GameState.language.GetText("nextLevelPrompt"));
         }
       }
-      promptCheckTime = 0.5f;
+      promptCheckTime = Constant.PROMPT_CHECK_TIMEOUT;
     }
   }
 
@@ -817,22 +817,22 @@ public class PlayerHandler : MonoBehaviour
   }
 
   void ShootProjectile() {
-    PlaySound(32);
+    PlaySound(Constant.SND_SHOOT);
     // The wand uses eight reused projectiles in a ring. A ninth shot recycles the oldest one even
     // if it is still flying.
     projectiles[projectileIndex].localPosition = new Vector3(transform.position.x, 5f, transform.position.z);
     projectiles[projectileIndex].localEulerAngles = new Vector3(0f, angleY, 0f);
     projectileHandlers[projectileIndex].SetActive(true);
     projectileIndex++;
-    if (projectileIndex >= 8) {
+    if (projectileIndex >= Constant.MAX_PROJECTILES) {
       projectileIndex = 0;
     }
   }
 
   public void IncreaseHealth(int amount) {
     GameState.health += amount;
-    if (GameState.health > 100) {
-      GameState.health = 100;
+    if (GameState.health > Constant.MAX_HEALTH) {
+      GameState.health = Constant.MAX_HEALTH;
     }
     TickleHealth();
   }
@@ -843,9 +843,9 @@ public class PlayerHandler : MonoBehaviour
       GameState.health -= amount;
       if (GameState.health <= 0) {
         GameState.health = 0;
-        PlaySound(31);
+        PlaySound(Constant.SND_DIE);
       } else {
-        PlaySound(8);
+        PlaySound(Constant.SND_HURT);
       }
       TickleHealth();
     }
@@ -857,7 +857,7 @@ public class PlayerHandler : MonoBehaviour
       itemLabelShown = true;
     }
     pickupVignetteAlpha = 1f;
-    PlaySound(1);
+    PlaySound(Constant.SND_GRAB);
     TickleItems();
   }
 
@@ -865,7 +865,7 @@ public class PlayerHandler : MonoBehaviour
     // The CharacterController is disabled while teleporting, since an enabled controller can
     // override a direct position write.
     controller.enabled = false;
-    GameState.health = 100;
+    GameState.health = Constant.MAX_HEALTH;
     TickleHealth();
     Transform spawnPoint = worldHandler.GetSpawnPoint();
     controller.transform.position = spawnPoint.position;
@@ -897,7 +897,7 @@ public class PlayerHandler : MonoBehaviour
 
   public void PositionAtTile(Vector3 newTilePosition) {
     controller.enabled = false;
-    GameState.health = 100;
+    GameState.health = Constant.MAX_HEALTH;
     TickleHealth();
     controller.transform.position = (newTilePosition * 10f) + Constant.HALF_TILE_OFFSET;
     transform.position = (newTilePosition * 10f) + Constant.HALF_TILE_OFFSET;
@@ -950,7 +950,7 @@ public class PlayerHandler : MonoBehaviour
   }
 
   public void ClearProjectiles() {
-    for (int i=0; i<8; i++) {
+    for (int i=0; i<Constant.MAX_PROJECTILES; i++) {
       projectiles[i].localPosition = Constant.OFF_SCREEN_3D;
       projectileHandlers[i].SetActive(false);
     }
@@ -989,26 +989,26 @@ public class PlayerHandler : MonoBehaviour
     keyCount.text = "" + GameState.keys;
     potionCount.text = "" + GameState.potions;
     switch (GameState.item) {
-      case 1:
+      case Constant.ITEM_KEY:
         item.gameObject.SetActive(GameState.keys > 0);
         break;
-      case 2:
+      case Constant.ITEM_POTION:
         item.gameObject.SetActive(GameState.potions > 0);
         break;
-      case 3:
+      case Constant.ITEM_WAND:
         item.gameObject.SetActive(GameState.hasWand);
         break;
       default:
         item.gameObject.SetActive(true);
         break;
     }
-    itemMap.gameObject.SetActive(GameState.item == 4);
+    itemMap.gameObject.SetActive(GameState.item == Constant.ITEM_MAP);
   }
 
   public void TickleHealth() {
     // Example: at 70 health the cover is 0.3, so the bar slides left by 30% of its width and shows
     // as 0.3 red, 0.7 green.
-    float coverExtent = (100 - GameState.health) / 100f;
+    float coverExtent = (Constant.MAX_HEALTH - GameState.health) / 100f;
     if (GameState.god) {
       healthBar.anchoredPosition = new Vector3(0, 0, 0);
       healthBarImage.color = Constant.GOD_HEALTH_COLOUR;
@@ -1019,7 +1019,7 @@ public class PlayerHandler : MonoBehaviour
       healthCount.text = healthCountBackup.text = "" + GameState.health;
     }
     // Below 15 health the text swaps to the backup label. Both labels always hold the same text.
-    if (GameState.health < 15) {
+    if (GameState.health < Constant.BACKUP_HEALTH) {
       healthCount.gameObject.SetActive(false);
       healthCountBackup.gameObject.SetActive(true);
     } else {
