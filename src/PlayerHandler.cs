@@ -338,12 +338,12 @@ public class PlayerHandler : MonoBehaviour
       transform.localEulerAngles = new Vector3(0f, angleY, 0f);
     }
 
-    if (dpadMoveX > 0.05f) {
+    if (dpadMoveX > Constant.MIN_MOVEMENT) {
       angleY += GameState.dpadTurnSpeed * Time.deltaTime;
       iAngleY = (int)angleY;
       transform.localEulerAngles = new Vector3(0f, angleY, 0f);
     }
-    else if (dpadMoveX < -0.05f) {
+    else if (dpadMoveX < -Constant.MIN_MOVEMENT) {
       angleY -= GameState.dpadTurnSpeed * Time.deltaTime;
       iAngleY = (int)angleY;
       transform.localEulerAngles = new Vector3(0f, angleY, 0f);
@@ -352,7 +352,7 @@ public class PlayerHandler : MonoBehaviour
     horizontalMovement.x = 0f;
     horizontalMovement.z = 0f;
 
-    float movementSpeed = inputShift ? 40f : 30f;
+    float movementSpeed = inputShift ? Constant.RUN_SPEED : Constant.WALK_SPEED;
 
     inputVector.x = keyboardMoveX;
     inputVector.y = keyboardMoveY;
@@ -367,38 +367,38 @@ public class PlayerHandler : MonoBehaviour
       if (inputVector.y > 0f) {
         // While flying, moving forward climbs or dives along the view pitch. The 0.1 factor makes
         // this slight next to the fixed 14 and -10 for fly and duck.
-        verticalMovement.y = -Mathf.Sin(angleX * Mathf.Deg2Rad) * 0.1f;
+        verticalMovement.y = -Mathf.Sin(angleX * Mathf.Deg2Rad) * Constant.SWIM_SPEED;
       } else if (inputVector.y < 0f) {
-        verticalMovement.y = Mathf.Sin(angleX * Mathf.Deg2Rad) * 0.1f;
+        verticalMovement.y = Mathf.Sin(angleX * Mathf.Deg2Rad) * Constant.SWIM_SPEED;
       } else {
         verticalMovement.y = 0f;
       }
       if (inputFly) {
-        verticalMovement.y = 14f;
+        verticalMovement.y = Constant.SWIM_UP_POWER;
       }
       if (inputDuck) {
-        verticalMovement.y = -10f;
+        verticalMovement.y = -Constant.SWIM_DOWN_POWER;
       }
     } else {
       if (controller.isGrounded) {
         if (inputJump && GameState.canJump) {
-          verticalMovement.y = 100f;
+          verticalMovement.y = Constant.JUMP_POWER;
         } else {
           // A constant downward push while grounded keeps the CharacterController in contact, so
           // isGrounded stays true over small steps.
-          verticalMovement.y = -10f;
+          verticalMovement.y = Constant.GROUND_STICKYNESS;
         }
       } else {
         // verticalMovement is never reset in the air, so gravity builds up until landing. Spawn
         // and Position clear it.
-        verticalMovement += Physics.gravity * 50f * Time.deltaTime;
+        verticalMovement += Physics.gravity * Constant.GRAVITY_MULTIPLIER * Time.deltaTime;
       }
     }
 
     Move(horizontalMovement + verticalMovement);
     
     // Falling below this height respawns the player and announces it in the console.
-    if (transform.position.y < -1280f) {
+    if (transform.position.y < -Constant.MAP_BOUND) {
       Spawn();
       consoleHandler.Say(GameState.playerName + " " + GameState.language.GetText("fellOut"));
     }
@@ -407,7 +407,7 @@ public class PlayerHandler : MonoBehaviour
   void Move(Vector3 translation) {
     if (GameState.canMove && GameState.health > 0) {
       // moving only drives the item bob. A fall with no horizontal input leaves it false.
-      moving = Mathf.Sqrt(translation.x * translation.x + translation.z * translation.z) > 0.05f;
+      moving = Mathf.Sqrt(translation.x * translation.x + translation.z * translation.z) > Constant.MIN_MOVEMENT;
       if (GameState.clip) {
         // Noclip writes the position directly because the controller is disabled while clip is on,
         // as TickleController shows.
@@ -428,11 +428,11 @@ public class PlayerHandler : MonoBehaviour
         (angleY != lastIAngleY) ||
         mapUpdated) {
         BasicReveal(tileX, tileZ, 1, 1);
-        RaycastReveal(tileX, tileZ, angleY, 15);
+        RaycastReveal(tileX, tileZ, angleY, Constant.MAX_REVEAL_DISTANCE);
         map.Apply();
         // Each map tile is 5.5 UI units. The extra 2.75 centres the arrow in its cell. Example:
         // tile 2 gives 13.75.
-        arrow.anchoredPosition = new Vector3((tileX * 5.5f) + 2.75f, (tileZ * 5.5f) + 2.75f, 0f);
+        arrow.anchoredPosition = new Vector3((tileX * Constant.UI_MAP_SCALE) + Constant.HALF_UI_MAP_SCALE, (tileZ * Constant.UI_MAP_SCALE) + Constant.HALF_UI_MAP_SCALE, 0f);
         // Negated because UI z rotation runs anticlockwise while the yaw angle runs clockwise seen
         // from above.
         arrow.localEulerAngles = new Vector3(0f, 0f, -iAngleY);
@@ -462,7 +462,7 @@ public class PlayerHandler : MonoBehaviour
   void RaycastReveal(int x, int z, float angle, byte range) {    
     // Casts one ray per degree across a 90 degree cone centred on the facing angle. Each ray walks
     // outward a tile at a time up to the given range.
-    for (float i=angle-45; i<=angle+45; i++) {
+    for (float i=angle-Constant.HALF_REVEAL_FOV; i<=angle+Constant.HALF_REVEAL_FOV; i++) {
       for (int j=1; j<=range; j++) {
         // The 0.5 moves the ray start to the tile centre before the int cast truncates. Example:
         // tile 3 at angle 90, step 2 gives (int)(3.5 + 2) = 5.
@@ -932,7 +932,7 @@ public class PlayerHandler : MonoBehaviour
 
   public Vector3 GetEyeAngles() {
     if (GameState.health <= 0) {
-      return new Vector3(angleX, angleY, 85f);
+      return new Vector3(angleX, angleY, Constant.DEAD_EYE_ANGLE);
     }
     return new Vector3(angleX, angleY, angleZ);
   }

@@ -8,7 +8,7 @@ public class ProjectileHandler : MonoBehaviour
 {
 	private bool active = false;
 
-	private Vector3 translation = new Vector3(0.0f, 0.0f, 70.0f);
+	private Vector3 translation = new Vector3(0.0f, 0.0f, Constant.PROJECTILE_SPEED);
 
 	private void Update()
 	{
@@ -34,7 +34,7 @@ public class ProjectileHandler : MonoBehaviour
 				if(enemy != null)
 				{
 					// Enemy colliders may sit on child objects, hence the parent lookup above.
-					enemy.Hurt(5);
+					enemy.Hurt(Constant.PROJECTILE_DAMAGE);
 				}
 				transform.localPosition = Constant.OFF_SCREEN_3D;
 				SetActive(false);
