@@ -55,21 +55,21 @@ public class TransitionHandler : MonoBehaviour
 				{
 					// After the 2 second countdown the fade starts; at 2 alpha per second it lasts
 					// about half a second.
-					fadeTime = 2.0f;
+					fadeTime = Constant.TRANSITION_FADE_TIMEOUT;
 				}
 			}
 			if(Input.anyKeyDown || Input.touches.Length != 0)
 			{
 				// Any key or touch skips the countdown and starts the fade at once, even when
 				// input is not awaited.
-				fadeTime = 2.0f;
+				fadeTime = Constant.TRANSITION_FADE_TIMEOUT;
 			}
 			if(fadeTime > 0.0f)
 			{
 				fadeTime -= Time.deltaTime;
 				if(alpha > 0.0f)
 				{
-					alpha -= 2.0f * Time.deltaTime;
+					alpha -= Constant.TRANSITION_FADE_AMOUNT * Time.deltaTime;
 				}
 				else
 				{
@@ -105,7 +105,7 @@ public class TransitionHandler : MonoBehaviour
 		bottom.color = new Color(bloodRed, bloodGreen, bloodBlue, alpha);
 		this.waitForInput = waitForInput;
 		this.newState = newState;
-		countdownTime = 2.0f;
+		countdownTime = Constant.TRANSITION_TIMEOUT;
 		fadeTime = 0.0f;
 		transitioning = true;
 	}
